@@ -1,0 +1,25 @@
+namespace FFXIV_ACT_Plugin.Memory.Models
+{
+    /// <summary>
+    /// Three pointer triples, four bytes each, for a 32-bit process. 52 is 0x34.
+    /// </summary>
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit, Pack = 1)]
+    public struct LogHeaderStruct32
+    {
+        /// <summary>
+        /// The field names are used as they stand. Renaming them breaks every caller.
+        /// </summary>
+        [System.Runtime.InteropServices.FieldOffset(52)]
+        public uint LenthArrayFirst;
+        [System.Runtime.InteropServices.FieldOffset(56)]
+        public uint LenthArrayLast;
+        [System.Runtime.InteropServices.FieldOffset(60)]
+        public uint LenthArrayEnd;
+        [System.Runtime.InteropServices.FieldOffset(64)]
+        public uint MessageArrayFirst;
+        [System.Runtime.InteropServices.FieldOffset(68)]
+        public uint MessageArrayLast;
+        [System.Runtime.InteropServices.FieldOffset(72)]
+        public uint MessageArrayEnd;
+    }
+}

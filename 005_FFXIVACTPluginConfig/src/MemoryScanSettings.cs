@@ -1,0 +1,21 @@
+namespace FFXIV_ACT_Plugin.Config
+{
+    using System;
+
+    /// <summary>
+    /// Derives from EventArgs so one instance can be passed as the payload of
+    /// MemoryScanSettingsChanged.
+    /// </summary>
+    public class MemoryScanSettings : EventArgs
+    {
+        public int ProcessID;
+        public string LogFileFolder;
+        public bool DisableNetworkScan;
+        public bool EnableScanHPPercent;
+        public bool LogAllNetworkData;
+        public bool DisableCombatLog;
+        public string NetworkIP;
+        public bool UseWinPCap;
+        public bool UseSocketFilter;
+    }
+}

@@ -1,0 +1,77 @@
+namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
+{
+    /// <summary>
+    /// Queues a HoT/DoT tick on its target; AddStatus later replays it through the DoT simulator
+    /// when a matching status arrives.
+    /// </summary>
+    public class ParseStrategyDoT : IParseStrategy
+    {
+        private readonly FFXIV_ACT_Plugin.Config.ISettingsMediator _settingsMediator;
+
+        public ParseStrategyDoT(FFXIV_ACT_Plugin.Config.ISettingsMediator settingsMediator)
+        {
+            _settingsMediator = settingsMediator;
+        }
+
+        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        {
+            // Only 7 segments are checked, but data[7] and data[8] are read too, so a shorter line
+            // throws IndexOutOfRangeException.
+            if (data.Length < 7)
+            {
+                throw new Logfile.LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 7 };
+            }
+
+            if (!uint.TryParse(data[2], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint targetId))
+            {
+                throw new Logfile.LineParseException("Cannot parse Target Id.") { LineData = data };
+            }
+
+            if (!uint.TryParse(data[5], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint statusId))
+            {
+                throw new Logfile.LineParseException("Cannot parse Status Id.") { LineData = data };
+            }
+
+            if (!uint.TryParse(data[6], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint amount))
+            {
+                throw new Logfile.LineParseException("Cannot parse Amount.") { LineData = data };
+            }
+
+            // HP fields are decimal, not hex, and default to 0 if unparsable.
+            uint.TryParse(data[7], out uint targetCurAmount);
+            uint.TryParse(data[8], out uint targetMaxAmount);
+
+            bool isHot = data[4].ToLower(System.Globalization.CultureInfo.InvariantCulture) == "hot";
+
+            // The source id is optional and stays 0 when the line has fewer than 18 fields or the
+            // field is unparsable.
+            uint sourceId = 0;
+            if (data.Length > 17)
+            {
+                uint.TryParse(data[17], System.Globalization.NumberStyles.AllowHexSpecifier, null, out sourceId);
+            }
+
+            var defEvent = new Common.Models.Events.DeferredEvent()
+            {
+                Amount = amount,
+                StatusId = statusId,
+                TargetId = targetId,
+                Timestamp = timestamp,
+                Type = (isHot ? Common.Models.Events.DeferredEvent.EventType.HoT : Common.Models.Events.DeferredEvent.EventType.DoT),
+                TargetCurrentHp = targetCurAmount,
+                TargetMaxHp = targetMaxAmount,
+                SourceId = sourceId,
+            };
+
+            if (state.Combatants.ContainsKey(targetId))
+            {
+                state.Combatants[targetId].DeferredEvents.Add(defEvent);
+            }
+            else
+            {
+                // A tick for an unknown target is logged and dropped rather than thrown.
+                _settingsMediator.AddExceptionMessage(timestamp, string.Format("Status Id {0:X2} tick on target {1:X4} for {2} but target not loaded.", statusId, targetId, amount));
+            }
+        }
+    }
+}
