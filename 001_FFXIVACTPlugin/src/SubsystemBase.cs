@@ -10,9 +10,9 @@ namespace FFXIV_ACT_Plugin
     {
         private bool _Abort;
         private bool _Initialized;
-        protected FFXIV_ACT_Plugin _plugin;
+        protected PluginMain _plugin;
 
-        internal virtual void Initialize(FFXIV_ACT_Plugin plugin, object config)
+        internal virtual void Initialize(PluginMain plugin, object config)
         {
             _plugin = plugin;
             _Initialized = true;

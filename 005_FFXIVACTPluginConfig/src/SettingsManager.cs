@@ -6,8 +6,10 @@ namespace FFXIV_ACT_Plugin.Config
     /// Each Update method raises its event synchronously, and every handler receives the same
     /// object instance.
     /// </summary>
-    public class SettingsManager : ISettingsManager
+    public class SettingsManager : ISettingsManager, ISettingsMediator
     {
+        public ParseSettings ParseSettings { get; private set; } = new ParseSettings();
+
         public event EventHandler<ParseSettings> ParseSettingsChanged;
         public event EventHandler<MemoryScanSettings> MemoryScanSettingsChanged;
         public event EventHandler<OverlayConfig> OverlaySettingsChanged;
@@ -27,6 +29,7 @@ namespace FFXIV_ACT_Plugin.Config
 
         public void UpdateParseSettings(ParseSettings settings)
         {
+            this.ParseSettings = settings ?? new ParseSettings();
             this.ParseSettingsChanged?.Invoke(this, settings);
         }
 
@@ -37,6 +40,19 @@ namespace FFXIV_ACT_Plugin.Config
         public void AddExceptionMessage(string message)
         {
             this.ExceptionMessageAdded?.Invoke(this, message);
+        }
+
+        /// <summary>
+        /// The message goes out with the time of the line it concerns in front of it.
+        /// </summary>
+        public void AddExceptionMessage(DateTime timestamp, string message)
+        {
+            this.AddExceptionMessage(timestamp.ToString("HH:mm:ss.fff") + " " + message);
+        }
+
+        public void ProcessException(DateTime timestamp, string message)
+        {
+            this.AddExceptionMessage(timestamp, message);
         }
     }
 }

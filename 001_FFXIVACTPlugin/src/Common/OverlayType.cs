@@ -1,0 +1,10 @@
+namespace FFXIV_ACT_Plugin.Common
+{
+    public enum OverlayType
+    {
+        Target,
+        FocusTarget,
+        HoverTarget,
+        TargetOfTarget
+    }
+}
