@@ -1,0 +1,6 @@
+#!/usr/bin/env bash
+# Runs the built tests with the xunit console runner under mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+timeout 1200 xvfb-run -a mono "$runner" tests/FFXIV_ACT_Plugin.Tests/bin/Debug/net48/FFXIV_ACT_Plugin.Tests.dll "$@"
