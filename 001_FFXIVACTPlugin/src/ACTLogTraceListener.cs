@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-using FFXIV_ACT_Plugin.Memory;
+using FFXIV_ACT_Plugin.Logfile;
 
 namespace FFXIV_ACT_Plugin
 {
@@ -19,6 +19,6 @@ namespace FFXIV_ACT_Plugin
         }
 
         public override void WriteLine(string message) 
-            => _logOutput.WriteLine(MessageType.Debug, _logOutput.LastDateTime, message);
+            => _logOutput.WriteLine(LogMessageType.Debug, _logOutput.LastDateTime, message);
     }
 }

@@ -1,4 +1,5 @@
 using FFXIV_ACT_Plugin.Config;
+using FFXIV_ACT_Plugin.Logfile;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace FFXIV_ACT_Plugin
@@ -18,6 +19,11 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<ISettingsMediator>(s => s.GetRequiredService<SettingsManager>());
 
             services.AddSingleton<OverlaySettingsPropertyPage>();
+
+            // Logfile: the log writer and the trace listener that feeds it.
+            services.AddSingleton<LogOutput>();
+            services.AddSingleton<ILogOutput>(s => s.GetRequiredService<LogOutput>());
+            services.AddSingleton<ACTLogTraceListener>();
 
             return services.BuildServiceProvider();
         }

@@ -96,7 +96,7 @@ namespace FFXIV_ACT_Plugin.Parse
             { 
                 logLine = "";
             }
-            else if (type == LogMessageType.ChatLog)
+            else if (type == LogMessageType.LogLine)
             {
                 data[4] = CleanChatlog(data[4]);
                 logLine = $"[{timestamp:HH:mm:ss.fff}] {type} {(int)type:X2}:{string.Join(":", data, 2, data.Length - 3)}";

@@ -78,8 +78,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     // param4 is turned into two flags, one for 0 and one for 1; any other value
                     // leaves both false.
                     string logLine = _logFormat.FormatNetworkCancelMessage(actorId, actor?.Name, packet.param3, _skillList.GetActionNameByID(packet.param3), packet.param4 == 0, packet.param4 == 1);
-                    _logOutput.WriteLine(LogMessageType.Cancelaction, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.Cancelaction, logLine);
+                    _logOutput.WriteLine(LogMessageType.CancelAbility, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.CancelAbility, logLine);
                 }
                 else if (packet.category == Server_ActorControlCategory.Death6)
                 {
@@ -88,8 +88,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     // one who died.
                     Combatant source = _combatantManager.GetCombatantById(sourceId);
                     string logLine = _logFormat.FormatNetworkDeathMessage(actorId, actor?.Name, sourceId, source?.Name);
-                    _logOutput.WriteLine(LogMessageType.NetworkDeath, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkDeath, logLine);
+                    _logOutput.WriteLine(LogMessageType.Death, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.Death, logLine);
                 }
                 else if (packet.category == Server_ActorControlCategory.TargetIcon34)
                 {
@@ -130,8 +130,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     Combatant other = _combatantManager.GetCombatantById(otherId);
 
                     string logLine = _logFormat.FormatNetworkTetherMessage(actorId, actor?.Name, otherId, other?.Name, (uint)packet.padding, packet.param1, packet.param2, packet.param3, packet.param4, packet.padding1);
-                    _logOutput.WriteLine(LogMessageType.NetworkTether, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkTether, logLine);
+                    _logOutput.WriteLine(LogMessageType.NetworkTethers, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkTethers, logLine);
                 }
             }
         }

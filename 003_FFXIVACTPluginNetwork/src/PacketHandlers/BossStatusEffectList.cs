@@ -86,8 +86,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                 uint jobData = packet.JobID + ((uint)packet.Level1 << 8) + ((uint)packet.Level2 << 16) + ((uint)packet.Level3 << 24);
 
                 var line = _logFormat.FormatStatusListMessage(packet.MessageHeader.ActorID, actor?.Name, jobData, packet.CurrentHP, packet.MaxHP, packet.CurrentMP, packet.MaxMP, packet.DamageShield, actor?.PosX, actor?.PosY, actor?.PosZ, actor?.Heading, buffList);
-                _logOutput.WriteLine(LogMessageType.StatusList, packetDate, line);
-                _dataEvent.OnParsedLogLine(LogMessageType.StatusList, line);
+                _logOutput.WriteLine(LogMessageType.NetworkStatusList, packetDate, line);
+                _dataEvent.OnParsedLogLine(LogMessageType.NetworkStatusList, line);
 
                 // Buffs are replaced only after the line is written, so event handlers see the
                 // line before the buff records change.

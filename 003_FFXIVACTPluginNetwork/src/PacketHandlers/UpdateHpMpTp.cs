@@ -58,8 +58,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     combatant?.PosZ,
                     combatant?.Heading);
 
-                this._logOutput.WriteLine(LogMessageType.NetworkUpdateHP, packetDate, formatted);
-                _dataEvent.OnParsedLogLine(LogMessageType.NetworkUpdateHP, formatted);
+                this._logOutput.WriteLine(LogMessageType.NetworkUpdateHp, packetDate, formatted);
+                _dataEvent.OnParsedLogLine(LogMessageType.NetworkUpdateHp, formatted);
             }
         }
     }
