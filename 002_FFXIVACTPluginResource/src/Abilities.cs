@@ -13,7 +13,7 @@ using Effect = FFXIV_ACT_Plugin.Resource.Abilities.Effect;
 
 namespace FFXIV_ACT_Plugin.Resource
 {
-    public class Abilities : IAbilityResource, IDisposable
+    public partial class Abilities : IAbilityResource, IDefinitionRepository, IDisposable
     {
         private SortedDictionary<string, Ability> _Abilities = null;
         private SortedDictionary<uint, Ability> _SkillAbilities = null;
@@ -346,6 +346,8 @@ namespace FFXIV_ACT_Plugin.Resource
                                                                   name = b.Attribute("name") != null ? b.Attribute("name").Value.ToLower() : "",
                                                                   duration = b.Attribute("duration") != null ? int.Parse(b.Attribute("duration").Value) : 0,
                                                                   damageshield = b.Attribute("damageshield") != null ? bool.Parse(b.Attribute("damageshield").Value) : false,
+                                                                  damageshieldtype = b.Attribute("damageshieldtype") != null ? (Definitions.DamageShield.DamageShieldType)Enum.Parse(typeof(Definitions.DamageShield.DamageShieldType), b.Attribute("damageshieldtype").Value, true) : Definitions.DamageShield.DamageShieldType.MaxHpPercentage,
+                                                                  damageshieldamount = b.Attribute("damageshieldamount") != null ? double.Parse(b.Attribute("damageshieldamount").Value, CultureInfo.InvariantCulture) : 0,
                                                                   targettype = b.Attribute("target") != null ? (TargetType)Enum.Parse(typeof(TargetType), b.Attribute("target").Value, true) : TargetType.All,
                                                                   useeffectbytes = b.Attribute("useeffectbytes") != null ? bool.Parse(b.Attribute("useeffectbytes").Value) : false,
                                                                   effects = b.Elements("effect").Count() == 0 ? new List<Effect>() : b.Elements("effect").Select(y => new Effect()
@@ -356,6 +358,7 @@ namespace FFXIV_ACT_Plugin.Resource
                                                                       amountbyteindex = y.Attribute("amountbyteindex") != null ? byte.Parse(y.Attribute("amountbyteindex").Value) : (byte)255,
                                                                       limitto = y.Attribute("limitto") == null ? new List<String>() : y.Attribute("limitto").Value.ToLower().Split(',').ToList(),
                                                                       limitto_damagetype = y.Attribute("limitto_damagetype") != null ? (DamageType)Enum.Parse(typeof(DamageType), y.Attribute("limitto_damagetype").Value, true) : DamageType.Unknown,
+                                                                      limitto_actioncategory = y.Attribute("limitto_actioncategory") != null ? (ActionCategory)Enum.Parse(typeof(ActionCategory), y.Attribute("limitto_actioncategory").Value, true) : ActionCategory.All,
                                                                       limitto_zoneid = y.Attribute("limitto_zoneid") != null ? Convert.ToInt32(y.Attribute("limitto_zoneid").Value, 16) : 0
                                                                   }).ToList(),
                                                                   overwrites = b.Attribute("overwrites") == null ? new List<String>() : b.Attribute("overwrites").Value.ToLower().Split(',').ToList(),
@@ -426,6 +429,7 @@ namespace FFXIV_ACT_Plugin.Resource
             public bool isstacked;
             public IList<String> limitto;
             public DamageType limitto_damagetype;
+            public ActionCategory limitto_actioncategory;
             public int limitto_zoneid;
             public byte amountbyteindex;
         }
@@ -436,6 +440,8 @@ namespace FFXIV_ACT_Plugin.Resource
             public string name;
             public int duration;
             public bool damageshield;
+            public Definitions.DamageShield.DamageShieldType damageshieldtype;
+            public double damageshieldamount;
             public TargetType targettype;
             public bool useeffectbytes;
             public Proc proc;
@@ -501,19 +507,8 @@ namespace FFXIV_ACT_Plugin.Resource
             AddPotency,
             ReplacePotency,
             EchoBuff,
-            CritMultiplier
-        }
-
-        public enum ElementType
-        {
-            Unknown,
-            Fire,
-            Ice,
-            Air,
-            Earth,
-            Lightning,
-            Water,
-            Unaspected
+            CritMultiplier,
+            DirectHitMultiplier
         }
 
         public enum ProcType
@@ -548,19 +543,6 @@ namespace FFXIV_ACT_Plugin.Resource
             None,
             Increase,
             Reduce
-        }
-
-        public enum DamageType
-        {
-            Unknown,
-            Slashing,
-            Piercing,
-            Blunt,
-            Shot,
-            Magic,
-            Breath,
-            Physical,
-            LimitBreak
         }
 
         // Public methods

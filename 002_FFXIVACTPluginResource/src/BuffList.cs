@@ -8,7 +8,7 @@ using System.Resources;
 
 namespace FFXIV_ACT_Plugin.Resource
 {
-    public class BuffList : IBuffList, IDisposable
+    public class BuffList : IBuffList, IStatusList, IDisposable
     {
         private SortedDictionary<uint, string> _BuffList;
         private ISettingsManager _settingsManager;
@@ -78,6 +78,11 @@ namespace FFXIV_ACT_Plugin.Resource
                 // old table stays in place.
                 _BuffList = new SortedDictionary<uint, string>(lines.Where(x => x.Length == 2).ToDictionary(x => Convert.ToUInt32(x[0], 16), x => x[1]));
             }
+        }
+
+        public string GetStatusNameByID(uint StatusID)
+        {
+            return GetBuffNameByID(StatusID);
         }
 
         public string GetBuffNameByID(uint BuffID)

@@ -28,6 +28,8 @@ namespace FFXIV_ACT_Plugin.Resource
         public void OnParseSettingsChanged(object sender, FFXIV_ACT_Plugin.Config.ParseSettings settings)
         {
             _languageID = settings.LanguageID;
+            // Pet and turret kinds by BNpcName ID are the same in every language.
+            _bNpcNames = Utility.LoadResourceDictionary("BNpcNameList.txt", 10);
 
             // IDs 1 and 5 share the English data. Any ID not listed hits the default case, which
             // leaves the previous language's lists and "you" word in place.
@@ -227,6 +229,21 @@ namespace FFXIV_ACT_Plugin.Resource
 
         }
 
+
+        private Dictionary<uint, string> _bNpcNames;
+
+        /// <summary>
+        /// A turret counts as a pet too, as in the name lists.
+        /// </summary>
+        public bool IsPet(uint BNpcNameID)
+        {
+            return _bNpcNames != null && _bNpcNames.ContainsKey(BNpcNameID);
+        }
+
+        public bool IsTurret(uint BNpcNameID)
+        {
+            return _bNpcNames != null && _bNpcNames.TryGetValue(BNpcNameID, out var kind) && kind == "turret";
+        }
 
         private List<string> m_PetNames = new List<string>();
         public List<string> PetNames { get { return m_PetNames; } }
@@ -441,9 +458,7 @@ namespace FFXIV_ACT_Plugin.Resource
 
         private void OnParseSettingsChanged(object sender, FFXIV_ACT_Plugin.Config.ParseSettings settings)
         {
-            // LogRegex is told only when the ID really changes. The field starts at 0, so the
-            // first event with a non-zero ID always switches it.
-            if (_languageID != settings.LanguageID) LogRegex.ChangeLanguage(settings.LanguageID);
+            // The older log regexes that followed the language are not part of this build.
             _languageID = settings.LanguageID;
         }
         private int _languageID;

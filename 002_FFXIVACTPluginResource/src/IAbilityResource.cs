@@ -12,7 +12,7 @@ namespace FFXIV_ACT_Plugin.Resource
 
         FFXIV_ACT_Plugin.Resource.Abilities.Ability GetAbilityByBuffId(uint Id);
 
-        FFXIV_ACT_Plugin.Resource.Abilities.DamageType GetDamageTypeForSkill(FFXIV_ACT_Plugin.Resource.Abilities.Ability skill, int jobid);
+        DamageType GetDamageTypeForSkill(FFXIV_ACT_Plugin.Resource.Abilities.Ability skill, int jobid);
 
         FFXIV_ACT_Plugin.Resource.Abilities.Ability GetAbilityByName(string name);
         FFXIV_ACT_Plugin.Resource.Abilities.Ability GetAbilityByID(UInt32 ID);

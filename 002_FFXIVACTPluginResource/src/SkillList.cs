@@ -9,7 +9,7 @@ namespace FFXIV_ACT_Plugin.Resource
     /// Maps skill IDs to names from embedded text files. The files are reloaded on every settings
     /// change.
     /// </summary>
-    public class SkillList : ISkillList, IDisposable
+    public class SkillList : ISkillList, IActionList, IDisposable
     {
 
 
@@ -21,9 +21,12 @@ namespace FFXIV_ACT_Plugin.Resource
         readonly string c_skillname_autoattack = "autoattack";
 
 
-        public SkillList(FFXIV_ACT_Plugin.Config.ISettingsManager settingsManager)
+        private readonly IAbilityResource _abilities;
+
+        public SkillList(FFXIV_ACT_Plugin.Config.ISettingsManager settingsManager, IAbilityResource abilities)
         {
             _settingsManager = settingsManager;
+            _abilities = abilities;
             this._settingsManager.ParseSettingsChanged += OnParseSettingsChanged;
         }
 
@@ -137,6 +140,26 @@ namespace FFXIV_ACT_Plugin.Resource
             }
 
         }
+        public string GetActionNameByID(uint ActionID)
+        {
+            return GetSkillNameByID(ActionID);
+        }
+
+        /// <summary>
+        /// Auto-attacks by the autoattack test; the rest from the ability's definition: limit
+        /// break damage, an ability under the "pet" job, a heal. Anything else is All.
+        /// </summary>
+        public ActionCategory GetActionCategory(uint ActionID)
+        {
+            if (IsAutoattackSkill(ActionID, GetSkillNameByID(ActionID))) return ActionCategory.AutoAttacks;
+
+            var ability = _abilities.GetAbilityByID(ActionID);
+            if (ability?.damage?.damagetype == DamageType.LimitBreak) return ActionCategory.LimitBreak;
+            if (ability?.jobname == "pet") return ActionCategory.Pet;
+            if (ability?.heal != null) return ActionCategory.Healing;
+            return ActionCategory.All;
+        }
+
         /// <summary>
         /// Throws if called before the first settings change, because the item dictionary is still
         /// null.

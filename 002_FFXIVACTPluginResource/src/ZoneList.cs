@@ -12,7 +12,7 @@ namespace FFXIV_ACT_Plugin.Resource
     /// Zone names come from the zone file first, then from the territory file for IDs the zone file
     /// lacks. Korean uses KR files, every other language uses EN.
     /// </summary>
-    public class ZoneList : IZoneList, IDisposable
+    public class ZoneList : IZoneList, ITerritoryList, IDisposable
     {
         private class Zone
         {
@@ -160,6 +160,11 @@ namespace FFXIV_ACT_Plugin.Resource
             }
         }
 
+
+        public string GetTerritoryNameById(uint TerritoryId)
+        {
+            return GetZoneNameById(TerritoryId);
+        }
 
         #region IDisposable Support
         private bool disposedValue = false; // 重複する呼び出しを検出するには

@@ -2,16 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Diagnostics;
 
 namespace FFXIV_ACT_Plugin.Resources
 {
-    public class WorldList
+    public class WorldList : FFXIV_ACT_Plugin.Resource.IWorldList
     {
         private SortedDictionary<int, World> _Worlds;
-        private FFXIV_ACT_Plugin _plugin;
         private static WorldList _instance;
 
         private WorldList() { }
+
+        /// <summary>
+        /// Loads the list on every parse settings push.
+        /// </summary>
+        public WorldList(FFXIV_ACT_Plugin.Config.ISettingsManager settingsManager)
+        {
+            settingsManager.ParseSettingsChanged += (sender, settings) => Initialize(settings.LanguageID);
+        }
         /// <summary>
         /// Double-checked locking: the outer check skips the lock once the instance exists, and the
         /// inner check stops two threads that both saw null from each creating one.
@@ -35,14 +43,13 @@ namespace FFXIV_ACT_Plugin.Resources
             }
         }
 
-        public void Initialize(FFXIV_ACT_Plugin plugin, int LanguageID)
+        public void Initialize(int LanguageID)
         {
             Stream f = null;
             StreamReader r = null;
-            _plugin = plugin;
             try
             {
-                f = typeof(FFXIV_ACT_Plugin).Module.Assembly.GetManifestResourceStream("FFXIV_ACT_Plugin.Resources.WorldList.txt");
+                f = typeof(WorldList).Module.Assembly.GetManifestResourceStream("FFXIV_ACT_Plugin.Resources.WorldList.txt");
                 r = new StreamReader(f);
                 // Each non-empty line is expected to be "id|name" with a decimal id, for example
                 // "73|Name" maps key 73 to "Name".
@@ -56,7 +63,7 @@ namespace FFXIV_ACT_Plugin.Resources
             }
             catch (Exception ex)
             {
-                _plugin.LogProblematicCombatLog("ERROR: Cannot read world list.  Unable to display world names." + ex.ToString());
+                Trace.WriteLine("ERROR: Cannot read world list.  Unable to display world names." + ex.ToString(), "FFXIV_ACT_Plugin");
             }
         }
 
@@ -70,10 +77,15 @@ namespace FFXIV_ACT_Plugin.Resources
             if (!_Worlds.ContainsKey(WorldID))
             {
                 // This is logged on every lookup of a missing id, not only the first.
-                _plugin.LogProblematicCombatLog("UNKNOWN WORLD ID [" + Convert.ToString(WorldID, 16) + "]");
+                Trace.WriteLine("UNKNOWN WORLD ID [" + Convert.ToString(WorldID, 16) + "]", "FFXIV_ACT_Plugin");
                 return "Unknown World (" + Convert.ToString(WorldID, 16) + ")";
             }
             return _Worlds[WorldID].name;
+        }
+
+        string FFXIV_ACT_Plugin.Resource.IWorldList.GetWorldNameById(uint WorldID)
+        {
+            return GetWorldNameById((int)WorldID);
         }
 
         private class World
