@@ -1,6 +1,11 @@
 using FFXIV_ACT_Plugin.Config;
 using FFXIV_ACT_Plugin.Logfile;
+using FFXIV_ACT_Plugin.Common;
+using FFXIV_ACT_Plugin.Parse;
+using FFXIV_ACT_Plugin.Parse.EffectEntryStrategy;
+using FFXIV_ACT_Plugin.Parse.ParseStrategy;
 using Microsoft.Extensions.DependencyInjection;
+using System.Linq;
 
 namespace FFXIV_ACT_Plugin
 {
@@ -24,6 +29,40 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<LogOutput>();
             services.AddSingleton<ILogOutput>(s => s.GetRequiredService<LogOutput>());
             services.AddSingleton<ACTLogTraceListener>();
+
+            // Parse (006): the mediator, its strategies under their concrete types (the factory and
+            // the effect-entry mediator resolve them from the service provider), and their helpers.
+            services.AddSingleton<IActWrapper, ActWrapper>();
+            services.AddSingleton<IBenchmarkRepository, BenchmarkRepository>();
+            services.AddSingleton<ParseMediator>();
+            services.AddSingleton<ParseStrategyFactory>();
+            services.AddSingleton<ParseStrategyZoneId>();
+            services.AddSingleton<ParseStrategyCurrentPlayer>();
+            services.AddSingleton<ParseStrategyAddCombatant>();
+            services.AddSingleton<ParseStrategyRemoveCombatant>();
+            services.AddSingleton<ParseStrategyActionEffect>();
+            services.AddSingleton<ParseStrategyDeath>();
+            services.AddSingleton<ParseStrategyAddStatus>();
+            services.AddSingleton<ParseStrategyRemoveStatus>();
+            services.AddSingleton<ParseStrategyDoT>();
+            services.AddSingleton<ParseStrategyLogLine>();
+            services.AddSingleton<ParseStrategyCancelAbility>();
+            services.AddSingleton<ParseStrategyParty>();
+            services.AddSingleton<ParseStrategyStartsCasting>();
+            services.AddSingleton<ParseStrategyDoNothing>();
+            services.AddSingleton<ParseStrategyDebugMessage>();
+            services.AddSingleton<IEffectEntryStrategyMediator, EffectEntryStrategyMediator>();
+            foreach (var strategyType in typeof(IEffectEntryStrategy).Assembly.ExportedTypes.Where(x => x.GetInterfaces().Contains(typeof(IEffectEntryStrategy))))
+            {
+                services.AddSingleton(strategyType);
+            }
+            services.AddSingleton<IReportCombatData, ReportCombatData>();
+            services.AddSingleton<IDoTSimulator, DoTSimulator>();
+            services.AddSingleton<IDeferredEventProcessor, DeferredEventProcessor>();
+            services.AddSingleton<IPotencyStatusApplication, PotencyStatusApplication>();
+            services.AddSingleton<CritDhStatusApplication>();
+            services.AddSingleton<DamageShieldSimulator>();
+            services.AddTransient<CombatantState>();
 
             return services.BuildServiceProvider();
         }

@@ -1,7 +1,11 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Advanced_Combat_Tracker;
 using FFXIV_ACT_Plugin.Config;
+using FFXIV_ACT_Plugin.Logfile;
+using FFXIV_ACT_Plugin.Parse;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace FFXIV_ACT_Plugin
@@ -16,6 +20,8 @@ namespace FFXIV_ACT_Plugin
         private OverlaySettingsPropertyPage _settingsPage;
         private SettingsSerializer _xmlSettings;
         private string _settingsFile;
+        private ParseMediator _parseMediator;
+        private ACTLogTraceListener _traceListener;
 
         public void InitPlugin(TabPage pluginScreenSpace, Label pluginStatusText)
         {
@@ -34,12 +40,36 @@ namespace FFXIV_ACT_Plugin
             _settingsPage.LoadSettings();
 
             _services.GetRequiredService<ISettingsManager>().UpdateParseSettings(new ParseSettings());
+            // No screen lists the parser's exception messages yet, so they go to the error stream.
+            _services.GetRequiredService<ISettingsManager>().ExceptionMessageAdded += (sender, message) => Console.Error.WriteLine(message);
+
+            // The parser reads the host's log lines; the host reads the file the log writer writes.
+            _parseMediator = _services.GetRequiredService<ParseMediator>();
+            _traceListener = _services.GetRequiredService<ACTLogTraceListener>();
+            Trace.Listeners.Add(_traceListener);
+            ActGlobals.oFormActMain.BeforeLogLineRead += OnBeforeLogLineRead;
+            ActGlobals.oFormActMain.OnClear += _parseMediator.OnClear;
+            ActGlobals.oFormActMain.LogFileChanged += OnLogFileChanged;
+            ActGlobals.oFormActMain.LogFilePath = _services.GetRequiredService<LogOutput>().GetLogFileName(DateTime.Now);
 
             pluginStatusText.Text = "FFXIV Plugin Started.";
         }
 
+        private void OnBeforeLogLineRead(bool isImport, LogLineEventArgs logInfo)
+        {
+            var (line, type) = _parseMediator.BeforeLogLineRead(isImport, _parseMediator.ParseLogDateTime(logInfo.LogLine), logInfo.LogLine);
+            logInfo.LogLine = line;
+            logInfo.DetectedType = type;
+        }
+
+        private void OnLogFileChanged(bool isImport, string newLogFileName) => _parseMediator.LogFileChanged(isImport);
+
         public void DeInitPlugin()
         {
+            ActGlobals.oFormActMain.BeforeLogLineRead -= OnBeforeLogLineRead;
+            ActGlobals.oFormActMain.OnClear -= _parseMediator.OnClear;
+            ActGlobals.oFormActMain.LogFileChanged -= OnLogFileChanged;
+            Trace.Listeners.Remove(_traceListener);
             _settingsPage.SaveSettings();
             _xmlSettings.Save(_settingsFile);
             _services.Dispose();

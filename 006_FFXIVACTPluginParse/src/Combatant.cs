@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Reflection;
 using FFXIV_ACT_Plugin.Common;
-using FFXIV_ACT_Plugin.Common.Models;
 
 namespace FFXIV_ACT_Plugin.Parse
 {

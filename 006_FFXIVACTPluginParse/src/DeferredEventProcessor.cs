@@ -1,4 +1,3 @@
-using FFXIV_ACT_Plugin.Common.Models;
 using FFXIV_ACT_Plugin.Logfile;
 using System;
 

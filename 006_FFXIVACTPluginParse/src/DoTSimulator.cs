@@ -463,7 +463,7 @@ namespace FFXIV_ACT_Plugin.Parse
 				CritByte = 0,
 				OverHealAmount = (uint) (deferredEvent.Type == DeferredEvent.EventType.HoT 
 					? CalculateOverHealAmount(deferredEvent.Amount, deferredEvent.TargetCurrentHp, deferredEvent.TargetMaxHp) : 0)
-			}, true);
+			}, deferredEvent.Type == DeferredEvent.EventType.HoT);
 		}
 
 		public void ProcessPneumaTick(EnvironmentState state, DateTime timestamp, uint actionId, uint sourceId)

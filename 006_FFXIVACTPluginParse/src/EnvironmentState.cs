@@ -43,7 +43,7 @@ namespace FFXIV_ACT_Plugin.Parse
 
 			foreach( var id in Combatants.Keys )
 			{
-				if( (Combatants[ id ].RemovedTimestamp - timestamp).TotalMilliseconds > REMOVE_COMBATANT_INTERVAL )
+				if( Combatants[ id ].RemovedTimestamp != DateTime.MinValue && (timestamp - Combatants[ id ].RemovedTimestamp).TotalMilliseconds > REMOVE_COMBATANT_INTERVAL )
 				{
 					combIdsForRemove.Add( id );
 				}

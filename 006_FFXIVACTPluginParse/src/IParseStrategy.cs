@@ -1,4 +1,3 @@
-using FFXIV_ACT_Plugin.Parse.Model;
 using System;
 
 namespace FFXIV_ACT_Plugin.Parse
@@ -99,6 +98,7 @@ namespace FFXIV_ACT_Plugin.Parse
         Dispel = 9,
         Threat = 10,
         DamageShield = 11,
+        Death = 12,
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ namespace FFXIV_ACT_Plugin.Parse
 
         public void OnClear(object sender, EventArgs e)
         {
-            _liveEnvironmentState.Reset();
+            _liveEnvironmentState.Reset(false);
             _importEnvironmentState.Reset(true);
         }
 
@@ -50,13 +50,13 @@ namespace FFXIV_ACT_Plugin.Parse
 
             if (!Enum.TryParse(data[0], out LogMessageType type))
             {
-                _settingsManager.AddExceptionMessage(DateTime.Now, $"Bad LogMessageType: {data}");
+                _settingsManager.AddExceptionMessage(DateTime.Now, $"Bad LogMessageType: {logLine}");
                 return (line: logLine, type: 0);
             }
 
             if (timestamp == DateTime.MinValue)
             {
-                _settingsManager.AddExceptionMessage(DateTime.Now, $"Bad Timestamp: {data}");
+                _settingsManager.AddExceptionMessage(DateTime.Now, $"Bad Timestamp: {logLine}");
                 return (line: logLine, type: (int)type);
             }
 
@@ -69,10 +69,9 @@ namespace FFXIV_ACT_Plugin.Parse
                 environmentState.LastLineTimestamp = timestamp;
             }
 
-            var strategy = _parseStrategyFactory.GetParseStrategy(type);
-
             try
             {
+                var strategy = _parseStrategyFactory.GetParseStrategy(type);
                 _benchmarkRepository.Measure($"Parse{type}", () => strategy.Parse(environmentState, timestamp, data));
             }
             catch (LineParseException exception)
@@ -96,7 +95,7 @@ namespace FFXIV_ACT_Plugin.Parse
             { 
                 logLine = "";
             }
-            else if (type == LogMessageType.LogLine)
+            else if (type == LogMessageType.LogLine && data.Length > 4)
             {
                 data[4] = CleanChatlog(data[4]);
                 logLine = $"[{timestamp:HH:mm:ss.fff}] {type} {(int)type:X2}:{string.Join(":", data, 2, data.Length - 3)}";

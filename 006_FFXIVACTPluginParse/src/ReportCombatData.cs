@@ -70,7 +70,7 @@ namespace FFXIV_ACT_Plugin.Parse
 
                 // Only the auto-attack flag picks the melee swing type; every other damage entry
                 // is reported as non-melee damage.
-                SwingType attackType = !entry.IsAutoAttack ? SwingType.NonMeleeDamage : SwingType.Autoattack;
+                SwingType attackType = !entry.IsAutoAttack ? SwingType.Damage : SwingType.Autoattack;
                 string swingType = Enum.GetName(typeof(DamageType), entry.DamageType);
                 // The element is appended to the damage type only when it is real; for example,
                 // "Magic" with fire becomes "Magic (Fire)", while "Magic" with no element stays
@@ -192,7 +192,7 @@ namespace FFXIV_ACT_Plugin.Parse
 
                 // HoT ticks are reported as Cures with an overheal tag, and DoT ticks as
                 // DoTDamage.
-                SwingType attackType = !isHoT ? SwingType.DoTDamage : SwingType.Cures;
+                SwingType attackType = !isHoT ? SwingType.DoT : SwingType.HoT;
                 string swingType = Enum.GetName(typeof(DamageType), entry.DamageType);
                 if (entry.ElementType != ElementType.Unaspected && entry.ElementType != ElementType.None) // Element Type
                 {
@@ -292,7 +292,7 @@ namespace FFXIV_ACT_Plugin.Parse
                     { "overheal", entry.OverHealAmount.ToString(CultureInfo.InvariantCulture) }
                 };
                 AddCombatAction(
-                    (int)SwingType.Hit,
+                    (int)SwingType.Healing,
                     entry.IsCritical,
                     "",
                     damage,
@@ -331,7 +331,7 @@ namespace FFXIV_ACT_Plugin.Parse
                     { "StatusEffects", shieldEntry.AppliedStatusEffects ?? "" }
                 };
                 AddCombatAction(
-                    (int)SwingType.Targetable,
+                    (int)SwingType.DamageShield,
                     false,
                     "DamageShield",
                     shieldEntry.Amount,
@@ -481,7 +481,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 if (_actWrapper.InCombat)
                 {
                     _actWrapper.AddCombatAction(
-                        (int)SwingType.StatusEffect,
+                        (int)SwingType.Status,
                         false,
                         "",
                         _actWrapper.NoDamage,
@@ -519,11 +519,11 @@ namespace FFXIV_ACT_Plugin.Parse
                 int swingType;
                 if (isDamage)
                 {
-                    swingType = (int)SwingType.NonMeleeDamage;
+                    swingType = (int)SwingType.Damage;
                 }
                 else if (isHeal)
                 {
-                    swingType = (int)SwingType.Hit;
+                    swingType = (int)SwingType.Healing;
                 }
                 else
                 {

@@ -1,5 +1,4 @@
 using FFXIV_ACT_Plugin.Common;
-using FFXIV_ACT_Plugin.Parse.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

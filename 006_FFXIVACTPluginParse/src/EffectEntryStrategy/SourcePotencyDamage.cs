@@ -1,4 +1,3 @@
-using FFXIV_ACT_Plugin.Parse.Model;
 using System;
 
 namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy

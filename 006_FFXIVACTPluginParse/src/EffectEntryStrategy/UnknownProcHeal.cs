@@ -1,5 +1,4 @@
 using FFXIV_ACT_Plugin.Config;
-using FFXIV_ACT_Plugin.Parse.Model;
 using System;
 using System.Linq;
 

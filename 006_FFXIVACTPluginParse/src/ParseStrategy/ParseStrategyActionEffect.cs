@@ -150,38 +150,38 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 				return null;
 			}
 
-			if ( eet == (byte)EffectEntryType.NONE )
+			if ( eet == (byte)EffectEntryType.Nothing )
 				return null;
 
 			EffectEntry ee;
-			if( eet == (byte)EffectEntryType.DamageDealt
+			if( eet == (byte)EffectEntryType.Damage
 				|| eet == (byte)EffectEntryType.BlockedDamage
 				|| eet == (byte)EffectEntryType.ParriedDamage
 				|| eet == (byte)EffectEntryType.Miss)
             {
 				ee = new DamageEffectEntry();
             }
-			else if ( eet == (byte)EffectEntryType.HealVitality )
+			else if ( eet == (byte)EffectEntryType.Heal )
 			{
 				ee = new HealEffectEntry();
 			}
-			else if ( eet == (byte)EffectEntryType.LoseThreat )
+			else if ( eet == (byte)EffectEntryType.EnmityAmountDown )
 			{
 				ee = new ResourceEffectEntry{ ResourceType = ResourceType.Threat};
 			}
-			else if ( eet == (byte)EffectEntryType.GainThreat )
+			else if ( eet == (byte)EffectEntryType.EnmityAmountUp )
 			{
 				ee = new ResourceEffectEntry { ResourceType = ResourceType.Threat, Increase = true };
 			}
-			else if ( eet == (byte)EffectEntryType.ModifyThreat )
+			else if ( eet == (byte)EffectEntryType.ThreatPosition )
 			{
 				ee = new ResourceEffectEntry { ResourceType = ResourceType.Threat };
 			}
-			else if ( eet == (byte)EffectEntryType.SetTp )
+			else if ( eet == (byte)EffectEntryType.TpGain )
 			{
 				ee = new ResourceEffectEntry { ResourceType = ResourceType.Power, Increase = true };
 			}
-			else if ( eet == (byte)EffectEntryType.ConsumeTp )
+			else if ( eet == (byte)EffectEntryType.TpLoss )
 			{
 				ee = new ResourceEffectEntry { ResourceType = ResourceType.Power };
 			}

@@ -11,11 +11,11 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
         private readonly FFXIV_ACT_Plugin.Resource.IStatusList _statusList;
         private readonly IReportCombatData _actWrapper;
         private readonly FFXIV_ACT_Plugin.Resource.IDefinitionRepository _definitionRepo;
-        private readonly Common.Models.DamageShieldSimulator _damageShieldSimulator;
-        private readonly Common.Models.IDoTSimulator _dotSimulator;
+        private readonly DamageShieldSimulator _damageShieldSimulator;
+        private readonly IDoTSimulator _dotSimulator;
         private readonly FFXIV_ACT_Plugin.Config.ISettingsMediator _settingsMediator;
 
-        public ParseStrategyAddStatus(FFXIV_ACT_Plugin.Resource.IStatusList statusList, IReportCombatData actWrapper, FFXIV_ACT_Plugin.Config.ISettingsMediator settingsMediator, Common.Models.DamageShieldSimulator damageShieldSimulator, FFXIV_ACT_Plugin.Resource.IDefinitionRepository definitionRepo, Common.Models.IDoTSimulator dotSimulator)
+        public ParseStrategyAddStatus(FFXIV_ACT_Plugin.Resource.IStatusList statusList, IReportCombatData actWrapper, FFXIV_ACT_Plugin.Config.ISettingsMediator settingsMediator, DamageShieldSimulator damageShieldSimulator, FFXIV_ACT_Plugin.Resource.IDefinitionRepository definitionRepo, IDoTSimulator dotSimulator)
         {
             _statusList = statusList;
             _actWrapper = actWrapper;
@@ -25,49 +25,49 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             _settingsMediator = settingsMediator;
         }
 
-        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
             // Fields 0 through 9 are read below, so fewer than ten segments is a format error.
             if (data.Length < 10)
             {
-                throw new Logfile.LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 10 };
+                throw new LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 10 };
             }
 
             // Status, source, target and param are hex fields; duration is a decimal parsed with
             // the invariant culture so a locale comma separator doesn't break it.
             if (!uint.TryParse(data[2], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint statusId))
             {
-                throw new Logfile.LineParseException("Cannot parse Status Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Status Id.") { LineData = data };
             }
 
             if (!double.TryParse(data[4], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double duration))
             {
-                throw new Logfile.LineParseException("Cannot parse Duration.") { LineData = data };
+                throw new LineParseException("Cannot parse Duration.") { LineData = data };
             }
 
             if (!uint.TryParse(data[5], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint sourceId))
             {
-                throw new Logfile.LineParseException("Cannot parse Source Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Source Id.") { LineData = data };
             }
 
             if (!uint.TryParse(data[7], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint targetId))
             {
-                throw new Logfile.LineParseException("Cannot parse TargetId Id.") { LineData = data };
+                throw new LineParseException("Cannot parse TargetId Id.") { LineData = data };
             }
 
             if (!ushort.TryParse(data[9], System.Globalization.NumberStyles.AllowHexSpecifier, null, out ushort statusParam))
             {
-                throw new Logfile.LineParseException("Cannot parse Status Param.") { LineData = data };
+                throw new LineParseException("Cannot parse Status Param.") { LineData = data };
             }
 
             // The target must already be known, but the source may be missing, in which case it is
             // carried as null.
             if (!state.Combatants.ContainsKey(targetId))
             {
-                throw new Common.LookupException(string.Format("Cannot find target id {0:X4}", targetId));
+                throw new LookupException(string.Format("Cannot find target id {0:X4}", targetId));
             }
             var target = state.Combatants[targetId];
-            Common.Models.State.CombatantState source = state.Combatants.TryGetValue(sourceId, out Common.Models.State.CombatantState foundSource) ? foundSource : null;
+            CombatantState source = state.Combatants.TryGetValue(sourceId, out CombatantState foundSource) ? foundSource : null;
             var statusName = _statusList.GetStatusNameByID(statusId);
             var actionEffect = GetActionEffect(state, source, target, statusId, targetId);
             // The status must be stored before reporting, because the shield and DoT simulators
@@ -86,9 +86,9 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
         /// Finds the most recent action effect that applied this status, so its effect bytes can be
         /// copied onto the status.
         /// </summary>
-        private Common.Models.Effects.ActionEffect GetActionEffect(Common.Models.State.EnvironmentState state, Common.Models.State.CombatantState source, Common.Models.State.CombatantState target, uint statusId, uint targetId)
+        private ActionEffect GetActionEffect(EnvironmentState state, CombatantState source, CombatantState target, uint statusId, uint targetId)
         {
-            Common.Models.Effects.ActionEffect foundActionEffect = null;
+            ActionEffect foundActionEffect = null;
 
             // For this status the match is made against the source's own id, and source must then
             // be non-null or this line throws.
@@ -106,8 +106,8 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
                 foundActionEffect = state.Combatants
                     .SelectMany(x => x.Value.ActionEffects)
                     .Where(x => x.Effects.Any(y => overrideStatusId.Contains((uint)y.Value)
-                        && ((y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectSource && x.TargetId == source.Id)
-                        || (y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectTarget && x.TargetId == targetId))))
+                        && ((y.EntryType == EffectEntryType.ApplyStatusEffectSource && x.TargetId == source.Id)
+                        || (y.EntryType == EffectEntryType.ApplyStatusEffectTarget && x.TargetId == targetId))))
                     .OrderByDescending(x => x.Timestamp)
                     .FirstOrDefault();
 
@@ -116,8 +116,8 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
             foundActionEffect = source?.ActionEffects
                 .Where(x => x.Effects.Any(y => y.Value == statusId
-                    && ((y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectSource && x.SourceId == targetId)
-                    || (y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectTarget && x.TargetId == targetId))))
+                    && ((y.EntryType == EffectEntryType.ApplyStatusEffectSource && x.SourceId == targetId)
+                    || (y.EntryType == EffectEntryType.ApplyStatusEffectTarget && x.TargetId == targetId))))
                 .OrderByDescending(x => x.Timestamp)
                 .FirstOrDefault();
 
@@ -129,7 +129,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
                 foundActionEffect = possibleSourceOfCharm?.ActionEffects
                     .Where(x => x.TargetId == target.ParentId
-                        && x.Effects.Any(y => y.Value == statusId && y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectTarget))
+                        && x.Effects.Any(y => y.Value == statusId && y.EntryType == EffectEntryType.ApplyStatusEffectTarget))
                     .OrderByDescending(x => x.Timestamp)
                     .FirstOrDefault();
             }
@@ -176,17 +176,17 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
         /// Reuses an existing entry for the same source and status, so a reapplication refreshes it
         /// rather than adding a duplicate.
         /// </summary>
-        private Common.Models.Effects.StatusEffect AddOrUpdateStatus(System.DateTime timestamp, Common.Models.State.CombatantState target, uint sourceId, uint statusId, double duration, ushort statusParam, Common.Models.Effects.ActionEffect actionEffect)
+        private StatusEffect AddOrUpdateStatus(System.DateTime timestamp, CombatantState target, uint sourceId, uint statusId, double duration, ushort statusParam, ActionEffect actionEffect)
         {
             if (target == null)
             {
                 return null;
             }
 
-            Common.Models.Effects.StatusEffect status = target.StatusEffects.FirstOrDefault(x => x.SourceId == sourceId && x.StatusId == statusId);
+            StatusEffect status = target.StatusEffects.FirstOrDefault(x => x.SourceId == sourceId && x.StatusId == statusId);
             if (status == null)
             {
-                status = new Common.Models.Effects.StatusEffect()
+                status = new StatusEffect()
                 {
                     SourceId = sourceId,
                     Duration = duration,
@@ -219,7 +219,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
                 // ground status takes its bytes from the first self status and never from the
                 // no-regen one.
                 uint[] overrideStatusId = GetOverrideStatusIds(statusId) ?? new uint[] { statusId };
-                var eventEntry = status.ActionEffect.Effects.Where(y => y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectSource || y.EntryType == FFXIV_ACT_Plugin.Logfile.EffectEntryType.ApplyStatusEffectTarget).FirstOrDefault(y => y.Value == overrideStatusId.First());
+                var eventEntry = status.ActionEffect.Effects.Where(y => y.EntryType == EffectEntryType.ApplyStatusEffectSource || y.EntryType == EffectEntryType.ApplyStatusEffectTarget).FirstOrDefault(y => y.Value == overrideStatusId.First());
                 if (eventEntry != null)
                 {
                     // The byte order is reversed on purpose: EffectByte0 comes from Param2 and
@@ -244,7 +244,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
         /// Replays queued HoT/DoT ticks for this status id once a ticking status is known.
         /// Iterating backwards keeps indices valid while removing.
         /// </summary>
-        private void ProcessDeferredEvents(Common.Models.State.EnvironmentState state, System.DateTime timestamp, Common.Models.Effects.StatusEffect status, uint sourceId, uint targetId)
+        private void ProcessDeferredEvents(EnvironmentState state, System.DateTime timestamp, StatusEffect status, uint sourceId, uint targetId)
         {
             if (status.Definition?.TimeProc?.Type == FFXIV_ACT_Plugin.Resource.Definitions.TimeProc.TickType.HOT || status.Definition?.TimeProc?.Type == FFXIV_ACT_Plugin.Resource.Definitions.TimeProc.TickType.DOT)
             {
@@ -255,7 +255,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
                         var defEvent = combatant.DeferredEvents[i];
                         if (defEvent.StatusId == status.StatusId)
                         {
-                            _dotSimulator.ProcessTick(state, defEvent.Timestamp, defEvent.Type == Common.Models.Events.DeferredEvent.EventType.HoT, defEvent.TargetId, defEvent.StatusId, defEvent.Amount, defEvent.TargetCurrentHp, defEvent.TargetMaxHp, defEvent.SourceId);
+                            _dotSimulator.ProcessTick(state, defEvent.Timestamp, defEvent.Type == DeferredEvent.EventType.HoT, defEvent.TargetId, defEvent.StatusId, defEvent.Amount, defEvent.TargetCurrentHp, defEvent.TargetMaxHp, defEvent.SourceId);
                             combatant.DeferredEvents.RemoveAt(i);
                         }
                     }

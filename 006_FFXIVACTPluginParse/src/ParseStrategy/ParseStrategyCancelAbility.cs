@@ -19,21 +19,21 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             _definitionRepo = definitionRepo;
         }
 
-        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
             if (data.Length < 7)
             {
-                throw new Logfile.LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 7 };
+                throw new LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 7 };
             }
 
             if (!uint.TryParse(data[2], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint sourceId))
             {
-                throw new Logfile.LineParseException("Cannot parse Source Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Source Id.") { LineData = data };
             }
 
             if (!uint.TryParse(data[4], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint actionId))
             {
-                throw new Logfile.LineParseException("Cannot parse Action Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Action Id.") { LineData = data };
             }
 
             var actionName = _actionlist.GetActionNameByID(actionId);

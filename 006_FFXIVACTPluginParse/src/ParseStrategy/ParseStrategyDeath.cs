@@ -12,21 +12,21 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             _actWrapper = actWrapper;
         }
 
-        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
             if (data.Length < 6)
             {
-                throw new Logfile.LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 6 };
+                throw new LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 6 };
             }
 
             if (!uint.TryParse(data[2], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint targetId))
             {
-                throw new Logfile.LineParseException("Cannot parse Target Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Target Id.") { LineData = data };
             }
 
             if (!uint.TryParse(data[4], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint sourceId))
             {
-                throw new Logfile.LineParseException("Cannot parse Source Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Source Id.") { LineData = data };
             }
 
             _actWrapper.AddDeathEntry(state, timestamp, sourceId, targetId);

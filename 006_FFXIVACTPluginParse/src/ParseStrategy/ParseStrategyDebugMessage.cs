@@ -15,7 +15,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             _settingsManager = settingsManager;
         }
 
-        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
             if (data.Length < 4)
             {

@@ -6,7 +6,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
     /// </summary>
     public class ParseStrategyDoNothing : IParseStrategy
     {
-        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
         }
     }

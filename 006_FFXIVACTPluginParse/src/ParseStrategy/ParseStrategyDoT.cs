@@ -13,28 +13,28 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             _settingsMediator = settingsMediator;
         }
 
-        public void Parse(Common.Models.State.EnvironmentState state, System.DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
             // Only 7 segments are checked, but data[7] and data[8] are read too, so a shorter line
             // throws IndexOutOfRangeException.
             if (data.Length < 7)
             {
-                throw new Logfile.LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 7 };
+                throw new LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 7 };
             }
 
             if (!uint.TryParse(data[2], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint targetId))
             {
-                throw new Logfile.LineParseException("Cannot parse Target Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Target Id.") { LineData = data };
             }
 
             if (!uint.TryParse(data[5], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint statusId))
             {
-                throw new Logfile.LineParseException("Cannot parse Status Id.") { LineData = data };
+                throw new LineParseException("Cannot parse Status Id.") { LineData = data };
             }
 
             if (!uint.TryParse(data[6], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint amount))
             {
-                throw new Logfile.LineParseException("Cannot parse Amount.") { LineData = data };
+                throw new LineParseException("Cannot parse Amount.") { LineData = data };
             }
 
             // HP fields are decimal, not hex, and default to 0 if unparsable.
@@ -51,13 +51,13 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
                 uint.TryParse(data[17], System.Globalization.NumberStyles.AllowHexSpecifier, null, out sourceId);
             }
 
-            var defEvent = new Common.Models.Events.DeferredEvent()
+            var defEvent = new DeferredEvent()
             {
                 Amount = amount,
                 StatusId = statusId,
                 TargetId = targetId,
                 Timestamp = timestamp,
-                Type = (isHot ? Common.Models.Events.DeferredEvent.EventType.HoT : Common.Models.Events.DeferredEvent.EventType.DoT),
+                Type = (isHot ? DeferredEvent.EventType.HoT : DeferredEvent.EventType.DoT),
                 TargetCurrentHp = targetCurAmount,
                 TargetMaxHp = targetMaxAmount,
                 SourceId = sourceId,

@@ -19,7 +19,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             _actWrapper = actWrapper;
         }
 
-        public void Parse(Common.Models.State.EnvironmentState state, DateTime timestamp, string[] data)
+        public void Parse(EnvironmentState state, DateTime timestamp, string[] data)
         {
             // The message id is hex; a non-hex value throws FormatException.
             Int32 messageId = Convert.ToInt32(data[2], 16);

@@ -1,6 +1,4 @@
 using FFXIV_ACT_Plugin.Parse.EffectEntryStrategy;
-using FFXIV_ACT_Plugin.Parse.Model;
-using FFXIV_ACT_Plugin.Parse.Strategy.Status.ParserStrategy;
 using FFXIV_ACT_Plugin.Resource;
 using System;
 using System.Collections.Generic;
