@@ -65,6 +65,26 @@ namespace FFXIV_ACT_Plugin
             services.AddTransient<CombatantState>();
 
 
+            // Network (003): every packet handler as an IPacketHandler (the scanner takes them all),
+            // the scanner, the buff and marker managers, and what the handlers write through.
+            services.AddSingleton<Memory.DataSubscription>();
+            services.AddSingleton<Common.IDataSubscription>(s => s.GetRequiredService<Memory.DataSubscription>());
+            services.AddSingleton<Memory.DataEvent>();
+            services.AddSingleton<Memory.CombatantManager>();
+            services.AddSingleton<Memory.ICombatantManager>(s => s.GetRequiredService<Memory.CombatantManager>());
+            services.AddSingleton<ILogFormat, LogFormat>();
+            services.AddSingleton<Network.INetworkBuffManager, Network.NetworkBuffManager>();
+            services.AddSingleton<Network.NetworkMarkerManager>();
+            services.AddSingleton<Network.INetworkMarkerManager>(s => s.GetRequiredService<Network.NetworkMarkerManager>());
+            services.AddSingleton<Network.FirewallManager>();
+            services.AddSingleton<Network.ScanPackets>();
+            services.AddSingleton<Network.IScanPackets>(s => s.GetRequiredService<Network.ScanPackets>());
+            foreach (var handlerType in typeof(Network.PacketHandlers.IPacketHandler).Assembly.ExportedTypes.Where(x => !x.IsAbstract && x.GetInterfaces().Contains(typeof(Network.PacketHandlers.IPacketHandler))))
+            {
+                services.AddSingleton(typeof(Network.PacketHandlers.IPacketHandler), handlerType);
+            }
+            // End of network (003).
+
             // Resources (002): each list is one singleton under its class and its interfaces, and
             // is created before returning so it loads on the first ParseSettings push.
             services.AddSingleton<Resource.Abilities>();

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using System.Security.Principal;
-using WindowsFirewallHelper = WindowsFirewallHelper;
-using FileNames = FFXIV_ACT_Plugin.Memory.FileNames;
 using FFXIV_ACT_Plugin.Resource;
 using FFXIV_ACT_Plugin.Logfile;
 

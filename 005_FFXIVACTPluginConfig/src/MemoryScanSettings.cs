@@ -17,5 +17,9 @@ namespace FFXIV_ACT_Plugin.Config
         public string NetworkIP;
         public bool UseWinPCap;
         public bool UseSocketFilter;
+        /// <summary>
+        /// The file on this machine the capture monitor reads game messages from.
+        /// </summary>
+        public string NetworkMessageFile;
     }
 }

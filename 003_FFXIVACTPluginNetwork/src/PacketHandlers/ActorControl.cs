@@ -58,8 +58,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                         other = _combatantManager.GetCombatantById(otherId);
 
                     string logLine = _logFormat.FormatNetworkDoTMessage(actorId, actor?.Name, false, packet.param1, packet.param2, actor?.CurrentHP, actor?.MaxHP, actor?.CurrentMP, actor?.MaxMP, actor?.PosX, actor?.PosY, actor?.PosZ, actor?.Heading, otherId, other?.Name, packet.param4, other?.CurrentHP, other?.MaxHP, other?.CurrentMP, other?.MaxMP, other?.PosX, other?.PosY, other?.PosZ, other?.Heading);
-                    _logOutput.WriteLine(LogMessageType.AOEActionEffect, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.AOEActionEffect, logLine);
+                    _logOutput.WriteLine(LogMessageType.NetworkDoT, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkDoT, logLine);
                 }
                 else if ((int)packet.category == 1540)
                 {
@@ -70,8 +70,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                         other = _combatantManager.GetCombatantById(otherId);
 
                     string logLine = _logFormat.FormatNetworkDoTMessage(actorId, actor?.Name, true, packet.param1, packet.param2, actor?.CurrentHP, actor?.MaxHP, actor?.CurrentMP, actor?.MaxMP, actor?.PosX, actor?.PosY, actor?.PosZ, actor?.Heading, otherId, other?.Name, packet.param4, other?.CurrentHP, other?.MaxHP, other?.CurrentMP, other?.MaxMP, other?.PosX, other?.PosY, other?.PosZ, other?.Heading);
-                    _logOutput.WriteLine(LogMessageType.AOEActionEffect, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.AOEActionEffect, logLine);
+                    _logOutput.WriteLine(LogMessageType.NetworkDoT, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkDoT, logLine);
                 }
                 else if (packet.category == Server_ActorControlCategory.Cancelcast)
                 {

@@ -1,3 +1,4 @@
+using FFXIV_ACT_Plugin.Common.Models;
 using FFXIV_ACT_Plugin.Logfile;
 using FFXIV_ACT_Plugin.Memory;
 using Machina.FFXIV.Headers;
