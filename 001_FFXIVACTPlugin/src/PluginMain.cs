@@ -22,6 +22,12 @@ namespace FFXIV_ACT_Plugin
         private string _settingsFile;
         private ParseMediator _parseMediator;
         private ACTLogTraceListener _traceListener;
+        private Network.IScanPackets _scanPackets;
+
+        /// <summary>
+        /// The events other plug-ins subscribe to: network messages, parsed log lines, ...
+        /// </summary>
+        public Common.IDataSubscription DataSubscription { get; private set; }
 
         public void InitPlugin(TabPage pluginScreenSpace, Label pluginStatusText)
         {
@@ -52,6 +58,17 @@ namespace FFXIV_ACT_Plugin
             ActGlobals.oFormActMain.LogFileChanged += OnLogFileChanged;
             ActGlobals.oFormActMain.LogFilePath = _services.GetRequiredService<LogOutput>().GetLogFileName(DateTime.Now);
 
+            // Network (003): the capture monitor reads the game messages added to a file in the
+            // host's folder on this machine.
+            DataSubscription = _services.GetRequiredService<Common.IDataSubscription>();
+            var memoryScanSettings = new MemoryScanSettings { NetworkMessageFile = Path.Combine(ActGlobals.oFormActMain.AppDataFolder.FullName, "FFXIVNetwork.messages") };
+            _services.GetRequiredService<ISettingsManager>().UpdateMemoryScanSettings(memoryScanSettings);
+            _scanPackets = _services.GetRequiredService<Network.IScanPackets>();
+            if (!memoryScanSettings.DisableNetworkScan)
+            {
+                _scanPackets.StartScan();
+            }
+
             pluginStatusText.Text = "FFXIV Plugin Started.";
         }
 
@@ -66,6 +83,7 @@ namespace FFXIV_ACT_Plugin
 
         public void DeInitPlugin()
         {
+            _scanPackets.StopScan();
             ActGlobals.oFormActMain.BeforeLogLineRead -= OnBeforeLogLineRead;
             ActGlobals.oFormActMain.OnClear -= _parseMediator.OnClear;
             ActGlobals.oFormActMain.LogFileChanged -= OnLogFileChanged;

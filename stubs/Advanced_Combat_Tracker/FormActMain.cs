@@ -153,7 +153,8 @@ namespace Advanced_Combat_Tracker
         }
 
         /// <summary>
-        /// Usage: Advanced_Combat_Tracker.exe [-import log-file] [plug-in.dll]; the default plug-in
+        /// Usage: Advanced_Combat_Tracker.exe [-import log-file] [-network messages-file [-lines
+        /// log-lines-file]] [plug-in.dll]; the default plug-in
         /// is FFXIV_ACT_Plugin.dll beside the exe. With -import the lines of the file are read, the
         /// encounters printed and the window closed; else the plug-in's own log file is read as it
         /// grows, and the encounters are printed when the window is closed.
@@ -168,6 +169,10 @@ namespace Advanced_Combat_Tracker
             {
                 rest.RemoveRange(importIndex, Math.Min(2, rest.Count - importIndex));
             }
+            // Network example: -network messages-file [-lines log-lines-file] feeds recorded game
+            // messages to the plug-in's capture monitor (see TakeOption and FeedNetwork).
+            string networkFile = TakeOption(rest, "-network");
+            string linesFile = TakeOption(rest, "-lines");
             string pluginFile = rest.Count > 0 ? rest[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FFXIV_ACT_Plugin.dll");
             Type pluginType = Assembly.LoadFrom(pluginFile).GetTypes()
                 .First(t => typeof(IActPluginV1).IsAssignableFrom(t) && !t.IsAbstract);
@@ -192,10 +197,65 @@ namespace Advanced_Combat_Tracker
                     long position = File.Exists(form.LogFilePath) ? new FileInfo(form.LogFilePath).Length : 0;
                     var timer = new Timer { Interval = 500, Enabled = true };
                     timer.Tick += (ts, te) => position = form.ReadNewLines(position);
+                    if (networkFile != null)
+                    {
+                        form.FeedNetwork(networkFile, linesFile, timer, () => position);
+                    }
                 }
             };
             Application.Run(form);
             form.PrintEncounters(Console.Out);
+        }
+
+        private static string TakeOption(List<string> args, string name)
+        {
+            int index = args.IndexOf(name);
+            if (index < 0 || index + 1 >= args.Count)
+            {
+                return null;
+            }
+            string value = args[index + 1];
+            args.RemoveRange(index, 2);
+            return value;
+        }
+
+        /// <summary>
+        /// Network example: reads the log lines of linesFile live first, timed now (the memory part
+        /// that would write the combatants is not built yet), then appends the recorded messages to
+        /// the file the plug-in's capture monitor reads (FFXIVNetwork.messages in the settings
+        /// folder), and closes the window once the live log has not grown for three seconds.
+        /// </summary>
+        private void FeedNetwork(string networkFile, string linesFile, Timer timer, Func<long> position)
+        {
+            if (linesFile != null)
+            {
+                foreach (string line in File.ReadLines(linesFile))
+                {
+                    string[] fields = line.Split('|');
+                    fields[1] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz");
+                    ReadLogLine(false, string.Join("|", fields));
+                }
+            }
+            byte[] messages = File.ReadAllBytes(networkFile);
+            using (var source = new FileStream(Path.Combine(AppDataFolder.FullName, "FFXIVNetwork.messages"), FileMode.Append))
+            {
+                source.Write(messages, 0, messages.Length);
+            }
+            long lastPosition = -1;
+            DateTime lastGrowth = DateTime.Now;
+            timer.Tick += (ts, te) =>
+            {
+                if (position() != lastPosition)
+                {
+                    lastPosition = position();
+                    lastGrowth = DateTime.Now;
+                }
+                else if (DateTime.Now - lastGrowth > TimeSpan.FromSeconds(3))
+                {
+                    timer.Enabled = false;
+                    Close();
+                }
+            };
         }
 
         /// <summary>
