@@ -64,7 +64,6 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<DamageShieldSimulator>();
             services.AddTransient<CombatantState>();
 
-
             // Resources (002): each list is one singleton under its class and its interfaces, and
             // is created before returning so it loads on the first ParseSettings push.
             services.AddSingleton<Resource.Abilities>();

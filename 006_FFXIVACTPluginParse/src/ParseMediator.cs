@@ -117,7 +117,6 @@ namespace FFXIV_ACT_Plugin.Parse
             {
                 cleanData = cleanData.Substring(0, cleanData.Length - 1);
             }
-            cleanData = cleanData.Replace("", "");
             cleanData = cleanData.Replace("\uE0BB\uE05B", "");
             cleanData = cleanData.Replace("\uE0BB\uE05C", "");
             cleanData = cleanData.Trim();
