@@ -64,7 +64,6 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<DamageShieldSimulator>();
             services.AddTransient<CombatantState>();
 
-
             // Network (003): every packet handler as an IPacketHandler (the scanner takes them all),
             // the scanner, the buff and marker managers, and what the handlers write through.
             services.AddSingleton<Memory.DataSubscription>();
