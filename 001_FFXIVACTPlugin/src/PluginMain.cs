@@ -61,9 +61,9 @@ namespace FFXIV_ACT_Plugin
             // Network (003): the capture monitor reads the game messages added to a file in the
             // host's folder on this machine.
             DataSubscription = _services.GetRequiredService<Common.IDataSubscription>();
+            _scanPackets = _services.GetRequiredService<Network.IScanPackets>();
             var memoryScanSettings = new MemoryScanSettings { NetworkMessageFile = Path.Combine(ActGlobals.oFormActMain.AppDataFolder.FullName, "FFXIVNetwork.messages") };
             _services.GetRequiredService<ISettingsManager>().UpdateMemoryScanSettings(memoryScanSettings);
-            _scanPackets = _services.GetRequiredService<Network.IScanPackets>();
             if (!memoryScanSettings.DisableNetworkScan)
             {
                 _scanPackets.StartScan();

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Advanced_Combat_Tracker;
+using FFXIV_ACT_Plugin.Common;
+using Combatant = FFXIV_ACT_Plugin.Common.Models.Combatant;
+using FFXIV_ACT_Plugin.Config;
+using FFXIV_ACT_Plugin.Logfile;
+using FFXIV_ACT_Plugin.Memory;
+using FFXIV_ACT_Plugin.Network;
+using FFXIV_ACT_Plugin.Parse;
+using Machina.FFXIV.Headers;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace FFXIV_ACT_Plugin.Tests
+{
+    public class NetworkTests
+    {
+        private const uint Kai = 0x10000001, Ren = 0x10000002, Dummy = 0x40000010;
+        private static readonly string Samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "samples");
+
+        private static unsafe byte[] Bytes<T>(T message) where T : unmanaged
+        {
+            var bytes = new byte[sizeof(T)];
+            fixed (byte* p = bytes)
+            {
+                *(T*)p = message;
+            }
+            return bytes;
+        }
+
+        private static Server_MessageHeader H(uint actor, Server_MessageType type) => new Server_MessageHeader { ActorID = actor, MessageType = type };
+
+        private static byte[] Control(uint actor, Server_ActorControlCategory category, uint p1 = 0, uint p2 = 0, uint p3 = 0, uint p4 = 0)
+            => Bytes(new Server_ActorControl { MessageHeader = H(actor, Server_MessageType.ActorControl), category = category, param1 = p1, param2 = p2, param3 = p3, param4 = p4 });
+
+        private static unsafe byte[] EffectResult(uint actor, byte index, ushort statusId, uint source)
+        {
+            var m = new Server_EffectResult { MessageHeader = H(actor, Server_MessageType.EffectResult), EffectCount = 1, CurrentHP = 100, MaxHP = 200 };
+            m.Effects.FixedElementField = new Server_EffectResultEntry { EffectIndex = index, EffectID = statusId, duration = 15, SourceActorID = source };
+            return Bytes(m);
+        }
+
+        /// <summary>
+        /// The plug-in's services writing their log to a folder of the test's own, and a host window.
+        /// </summary>
+        private sealed class Network : IDisposable
+        {
+            public readonly ServiceProvider Services = CompositionRoot.Build();
+            public readonly string Folder = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
+            public readonly List<string> Messages = new List<string>();
+            public readonly FormActMain Host = new FormActMain();
+            public ScanPackets Scanner => Services.GetRequiredService<ScanPackets>();
+            public string Source => Path.Combine(Folder, "source.messages");
+            private long _epoch = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+            public Network()
+            {
+                var settings = Services.GetRequiredService<ISettingsManager>();
+                settings.ExceptionMessageAdded += (s, m) => Messages.Add(m);
+                settings.UpdateParseSettings(new ParseSettings());
+                Services.GetRequiredService<LogOutput>();
+                Services.GetRequiredService<ScanPackets>();
+                settings.UpdateMemoryScanSettings(new MemoryScanSettings { LogFileFolder = Folder, NetworkMessageFile = Source });
+            }
+
+            public void Send(params byte[][] messages)
+            {
+                foreach (byte[] message in messages)
+                {
+                    Scanner.OnMessageReceived("test", _epoch += 1000, message);
+                }
+            }
+
+            public string[] Lines()
+            {
+                string file = Services.GetRequiredService<LogOutput>().GetLogFileName(DateTime.Now);
+                return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
+            }
+
+            /// <summary>
+            /// The sample's combatant lines (timed now), then the lines the handlers wrote.
+            /// </summary>
+            public void Parse()
+            {
+                var mediator = Services.GetRequiredService<ParseMediator>();
+                string now = DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffzzz");
+                foreach (string line in File.ReadLines(Path.Combine(Samples, "sample.lines")).Select(l => l.Replace("2000-01-01T00:00:00.000+00:00", now)).Concat(Lines()))
+                {
+                    mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
+                }
+            }
+
+            public void Dispose()
+            {
+                Host.Dispose();
+                Services.Dispose();
+                if (Directory.Exists(Folder))
+                    Directory.Delete(Folder, true);
+            }
+        }
+
+        [Fact]
+        public void SampleMessagesThroughTheMonitorBecomeLinesAndAnEncounter()
+        {
+            using (var n = new Network())
+            {
+                n.Scanner.StartScan();
+                Directory.CreateDirectory(n.Folder);
+                File.WriteAllBytes(n.Source, File.ReadAllBytes(Path.Combine(Samples, "sample.messages")));
+                for (int i = 0; i < 100 && n.Lines().Length < 13; i++)
+                {
+                    Thread.Sleep(100);
+                }
+                n.Scanner.StopScan();
+
+                string[] lines = n.Lines();
+                Assert.Equal(new[] { 6, 7, 7, 8, 10, 17, 27, 29, 10, 6, 9, 7, 11 }, lines.Select(l => int.Parse(l.Split('|')[0])));
+                Assert.Equal((int)NetworkValidateEnum.OK, n.Scanner.IsNetworkDataValid());
+                string[] crit = lines[2].Split('|');
+                Assert.Equal(new[] { "10000001", "", "4B", "true thrust", "40000010", "", "2003", "9C40000", "0", "0" }, crit.Skip(2).Take(10));
+                Assert.Equal(new[] { "00000002", "0" }, crit.Skip(44).Take(2));
+                string[] tick = lines[4].Split('|');
+                Assert.Equal(new[] { "40000010", "", "DoT", "B3", "1C2" }, tick.Skip(2).Take(5));
+                Assert.Equal("10000002", tick[17]);
+
+                n.Parse();
+                Assert.Empty(n.Messages);
+                EncounterData encounter = Assert.Single(n.Host.Encounters);
+                Assert.Equal(new[] { 2500L }, encounter.Actions.Where(a => a.Critical).Select(a => a.Damage));
+                Assert.Equal(new[] { 1800L }, encounter.Actions.Where(a => a.Tags != null && a.Tags.ContainsKey("DirectHit")).Select(a => a.Damage));
+                Assert.Equal(new[] { 450L, 460L }, encounter.Actions.Where(a => a.SwingType == (int)SwingType.DoT).Select(a => a.Damage));
+                Assert.Equal("Ren Tama", encounter.Actions.First(a => a.SwingType == (int)SwingType.DoT).Attacker);
+                Assert.Equal(6900, encounter.Actions.Where(a => a.Attacker == "Kai Tama" && a.Damage > 0).Sum(a => a.Damage));
+                Assert.Equal("Interrupted", encounter.Actions.Single(a => a.Damage == CombatAction.NoDamage).Special);
+                CombatAction death = encounter.Actions.Single(a => a.Damage == CombatAction.Death);
+                Assert.Equal(("Kai Tama", "Striking Dummy"), (death.Attacker, death.Victim));
+            }
+        }
+
+        [Fact]
+        public unsafe void LinesOfTheOtherBranches()
+        {
+            using (var n = new Network())
+            {
+                n.Services.GetRequiredService<CombatantManager>().Combatants[Ren] = new Combatant { Name = "Ren Tama", CurrentHP = 45000, MaxHP = 45000, PosX = 1.5f };
+                var aoe = new Server_ActionEffect8 { Header = new Server_ActionEffectHeader { MessageHeader = H(Ren, Server_MessageType.Ability8), ActionID = 0xB9, Sequence = 7, EffectCount = 2 } };
+                aoe.TargetID[0] = Ren;
+                aoe.TargetID[1] = Kai;
+                aoe.Effects[8] = 0x0BB8000000000004;
+                var list = new Server_StatusEffectList3 { MessageHeader = H(Kai, Server_MessageType.StatusEffectList3) };
+                (&list.Effects.FixedElementField)[5] = new Server_StatusEffectListEntry { EffectID = 0x31, OtherInfo = 2, Duration = 1, ActorID = Ren };
+                n.Send(Bytes(aoe), Control(Kai, (Server_ActorControlCategory)1540, 0x129, 300, 0xE0000000), Bytes(list),
+                    Bytes(new Server_EffectResultBasic { MessageHeader = H(Kai, Server_MessageType.EffectResultBasic), RelatedActionSequence = 7, CurrentHP = 900 }));
+
+                string[] lines = n.Lines().Select(l => l.Substring(0, l.LastIndexOf('|'))).ToArray();
+                Assert.Equal(5, lines.Length);
+                Assert.Matches(@"^8\|[^|]+\|10000002\|Ren Tama\|B9\|adloquium\|10000002\|Ren Tama\|0\|0\|", lines[0]);
+                Assert.Contains("|45000|45000|0|0|||1.50|0.00|0.00|0.00|45000|45000|0|0|||1.50|0.00|0.00|0.00|00000007|0", lines[0]);
+                Assert.Matches(@"\|10000001\|\|4\|BB80000\|(0\|){14}(\|){10}45000\|45000\|0\|0\|\|\|1\.50\|0\.00\|0\.00\|0\.00\|00000007\|1$", lines[1]);
+                Assert.Matches(@"^10\|[^|]+\|10000001\|\|HoT\|129\|12C(\|){11}E0000000\|\|0\|", lines[2]);
+                Assert.EndsWith("|10000001||" + string.Concat(Enumerable.Repeat("0|", 15)) + "20031|3F800000|10000002" + string.Concat(Enumerable.Repeat("|0", 72)), lines[3]);
+                Assert.StartsWith("243|", lines[3]);
+                Assert.Matches(@"^27\|[^|]+\|10000001\|\|00000007\|900(\|){8}$", lines[4]);
+            }
+        }
+    }
+}
