@@ -16,6 +16,10 @@ using Machina.FFXIV.Headers;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
+// Test classes that make a host window share the host's one global window (ActGlobals), so they
+// must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FFXIV_ACT_Plugin.Tests
 {
     public class NetworkTests
@@ -166,6 +170,96 @@ namespace FFXIV_ACT_Plugin.Tests
                 Assert.EndsWith("|10000001||" + string.Concat(Enumerable.Repeat("0|", 15)) + "20031|3F800000|10000002" + string.Concat(Enumerable.Repeat("|0", 72)), lines[3]);
                 Assert.StartsWith("243|", lines[3]);
                 Assert.Matches(@"^27\|[^|]+\|10000001\|\|00000007\|900(\|){8}$", lines[4]);
+            }
+        }
+
+        [Fact]
+        public void DispatchByOpcodeRefusesShortMessagesAndTellsSubscribers()
+        {
+            using (var n = new Network())
+            {
+                var received = new ConcurrentQueue<int>();
+                var parsed = new ConcurrentQueue<(uint, int, string)>();
+                IDataSubscription subscription = n.Services.GetRequiredService<IDataSubscription>();
+                subscription.NetworkReceived += (connection, epoch, message) => received.Enqueue(message.Length);
+                subscription.ParsedLogLine += (sequence, type, line) => parsed.Enqueue((sequence, type, line));
+                Assert.Equal((int)NetworkValidateEnum.NoDataReceived, n.Scanner.IsNetworkDataValid());
+
+                byte[] hp = Bytes(new Server_UpdateHpMpTp { MessageHeader = H(Kai, Server_MessageType.UpdateHpMpTp), CurrentHp = 1234, CurrentMp = 5678 });
+                byte[] unknown = Bytes(H(Kai, (Server_MessageType)0x7777));
+                n.Send(hp.Take(hp.Length - 1).ToArray(), unknown, new byte[3], hp, hp);
+
+                string[] lines = n.Lines();
+                Assert.Equal(2, lines.Length);
+                Assert.StartsWith("29|", lines[0]);
+                Assert.Contains("|10000001||1234||5678|", lines[0]);
+                Assert.Equal((int)NetworkValidateEnum.OK, n.Scanner.IsNetworkDataValid());
+                for (int i = 0; i < 50 && (parsed.Count < 2 || received.Count < 5); i++)
+                {
+                    Thread.Sleep(20);
+                }
+                Assert.Equal(new[] { 3, 8, 13, 14, 14 }, received.OrderBy(x => x));
+                Assert.Equal(new uint[] { 1, 2 }, parsed.Select(x => x.Item1).OrderBy(x => x));
+                Assert.All(parsed, x => Assert.Equal((29, lines[0].Split('|')[2]), (x.Item2, x.Item3.Split('|')[0])));
+            }
+        }
+
+        [Fact]
+        public unsafe void BuffsAreKeptOnTheKnownCombatant()
+        {
+            using (var n = new Network())
+            {
+                var dummy = new Combatant { Name = "Striking Dummy" };
+                n.Services.GetRequiredService<CombatantManager>().Combatants[Dummy] = dummy;
+                var list = new Server_StatusEffectList { MessageHeader = H(Dummy, Server_MessageType.StatusEffectList) };
+                (&list.Effects.FixedElementField)[0] = new Server_StatusEffectListEntry { EffectID = 0xB3, Duration = -27, ActorID = Ren };
+                n.Send(Bytes(list), EffectResult(Dummy, 2, 0x31, Kai), EffectResult(Dummy, 40, 0x32, Kai), EffectResult(Kai, 1, 0x33, Ren));
+
+                Assert.Equal(30, dummy.NetworkBuffs.Length);
+                Assert.Equal((0xB3, 27f, Ren), (dummy.NetworkBuffs[0].BuffID, dummy.NetworkBuffs[0].Duration, dummy.NetworkBuffs[0].ActorID));
+                Assert.Equal((0x31, 15f, Kai), (dummy.NetworkBuffs[2].BuffID, dummy.NetworkBuffs[2].Duration, dummy.NetworkBuffs[2].ActorID));
+                Assert.DoesNotContain(dummy.NetworkBuffs, b => b.BuffID == 0x32);
+                Assert.Contains(n.Lines(), l => l.StartsWith("246|") && l.Contains("invalid status index 40"));
+
+                // A timer change finds the buff by id and keeps its source; a buff not held is not added.
+                n.Send(Control(Dummy, Server_ActorControlCategory.StatusEffectTimeChange22, 1, 0xB3, 20), Control(Dummy, Server_ActorControlCategory.StatusEffectTimeChange22, 1, 0x99, 20));
+                Assert.Equal((0xB3, Ren, (ushort)20), (dummy.NetworkBuffs[0].BuffID, dummy.NetworkBuffs[0].ActorID, dummy.NetworkBuffs[0].BuffExtra));
+                Assert.DoesNotContain(dummy.NetworkBuffs, b => b?.BuffID == 0x99);
+
+                // A new list replaces every slot.
+                n.Send(Bytes(new Server_StatusEffectList { MessageHeader = H(Dummy, Server_MessageType.StatusEffectList) }));
+                Assert.All(dummy.NetworkBuffs, b => Assert.Equal(0, b.BuffID));
+            }
+        }
+
+        [Fact]
+        public unsafe void SignsAndWaymarksAreRecorded()
+        {
+            using (var n = new Network())
+            {
+                NetworkMarkerManager markers = n.Services.GetRequiredService<NetworkMarkerManager>();
+                byte[] Sign(uint target, byte sign, uint placer, Server_ActorControlCategory category = Server_ActorControlCategory.SetTargetSign502)
+                    => Bytes(new Server_ActorControlTarget { MessageHeader = H(Kai, Server_MessageType.ActorControlTarget), category = category, param1 = sign, param2 = placer, TargetID = target });
+                byte[] Waymark(WaymarkType waymark, Server_Waymark.WaymarkStatus status, int x)
+                    => Bytes(new Server_Waymark { MessageHeader = H(Kai, Server_MessageType.Waymark), Waymark = waymark, Status = status, PosX = x, PosZ = -3000 });
+
+                n.Send(Sign(Dummy, 3, 0xE0000000), Sign(Ren, 4, Kai), Sign(Ren, 3, Kai), Sign(Kai, 5, Kai, Server_ActorControlCategory.Targetable54));
+                Assert.Equal((Ren, Kai), (markers.Signs[3].TargetID, markers.Signs[3].ActorID));
+                Assert.Equal(new byte[] { 3, 4 }, markers.Signs.Keys.OrderBy(x => x));
+                n.Send(Sign(0xE0000000, 4, 0));
+                Assert.Equal(new byte[] { 3 }, markers.Signs.Keys);
+
+                n.Send(Waymark(WaymarkType.A, Server_Waymark.WaymarkStatus.On, 12500), Waymark(WaymarkType.One, Server_Waymark.WaymarkStatus.On, 1000));
+                Assert.Equal((12.5f, 0f, -3f), (markers.Waymarks[WaymarkType.A].PosX, markers.Waymarks[WaymarkType.A].PosY, markers.Waymarks[WaymarkType.A].PosZ));
+                n.Send(Waymark(WaymarkType.A, Server_Waymark.WaymarkStatus.Off, 0));
+                Assert.Equal(new[] { WaymarkType.One }, markers.Waymarks.Keys);
+
+                var preset = new Server_PresetWaymark { MessageHeader = H(Ren, Server_MessageType.PresetWaymark), WaymarkStatus = 0b101 };
+                preset.PosX[2] = -7250;
+                n.Send(Bytes(preset));
+                Assert.Equal(new[] { WaymarkType.A, WaymarkType.C }, markers.Waymarks.Keys.OrderBy(x => x).ToArray());
+                Assert.Equal((-7.25f, Ren), (markers.Waymarks[WaymarkType.C].PosX, markers.Waymarks[WaymarkType.C].ActorID));
+                Assert.Empty(n.Lines());
             }
         }
     }
