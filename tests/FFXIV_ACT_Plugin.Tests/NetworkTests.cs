@@ -159,10 +159,12 @@ namespace FFXIV_ACT_Plugin.Tests
                 var list = new Server_StatusEffectList3 { MessageHeader = H(Kai, Server_MessageType.StatusEffectList3) };
                 (&list.Effects.FixedElementField)[5] = new Server_StatusEffectListEntry { EffectID = 0x31, OtherInfo = 2, Duration = 1, ActorID = Ren };
                 n.Send(Bytes(aoe), Control(Kai, (Server_ActorControlCategory)1540, 0x129, 300, 0xE0000000), Bytes(list),
-                    Bytes(new Server_EffectResultBasic { MessageHeader = H(Kai, Server_MessageType.EffectResultBasic), RelatedActionSequence = 7, CurrentHP = 900 }));
+                    Bytes(new Server_EffectResultBasic { MessageHeader = H(Kai, Server_MessageType.EffectResultBasic), RelatedActionSequence = 7, CurrentHP = 900 }),
+                    Bytes(new Server_ActorControlSelf { MessageHeader = H(Kai, Server_MessageType.ActorControlSelf), category = Server_ActorControlCategory.MapEffect109, param1 = 0x8003759A, param2 = 0x00020001 }),
+                    Bytes(new Server_ActorControlSelf { MessageHeader = H(Kai, Server_MessageType.ActorControlSelf), category = Server_ActorControlCategory.MapEffect109, param2 = 0x01000002 }));
 
                 string[] lines = n.Lines().Select(l => l.Substring(0, l.LastIndexOf('|'))).ToArray();
-                Assert.Equal(5, lines.Length);
+                Assert.Equal(6, lines.Length);
                 Assert.Matches(@"^8\|[^|]+\|10000002\|Ren Tama\|B9\|adloquium\|10000002\|Ren Tama\|0\|0\|", lines[0]);
                 Assert.Contains("|45000|45000|0|0|||1.50|0.00|0.00|0.00|45000|45000|0|0|||1.50|0.00|0.00|0.00|00000007|0", lines[0]);
                 Assert.Matches(@"\|10000001\|\|4\|BB80000\|(0\|){14}(\|){10}45000\|45000\|0\|0\|\|\|1\.50\|0\.00\|0\.00\|0\.00\|00000007\|1$", lines[1]);
@@ -170,6 +172,7 @@ namespace FFXIV_ACT_Plugin.Tests
                 Assert.EndsWith("|10000001||" + string.Concat(Enumerable.Repeat("0|", 15)) + "20031|3F800000|10000002" + string.Concat(Enumerable.Repeat("|0", 72)), lines[3]);
                 Assert.StartsWith("243|", lines[3]);
                 Assert.Matches(@"^27\|[^|]+\|10000001\|\|00000007\|900(\|){8}$", lines[4]);
+                Assert.Matches(@"^20\|[^|]+\|0\|1000002\|0\|0\|0\|0$", lines[5]);
             }
         }
 

@@ -41,8 +41,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                         // All six params are written as raw numbers; the meaning of each field is
                         // left to whoever reads the line.
                         string line = _logFormat.FormatUIntArray(new uint[] { packet.param1, packet.param2, packet.param3, packet.param4, packet.param5, packet.param6 });
-                        _logOutput.WriteLine(LogMessageType.NetworkEffectResult, packetDate, line);
-                        _dataEvent.OnParsedLogLine(LogMessageType.NetworkEffectResult, line);
+                        _logOutput.WriteLine(LogMessageType.MapEffect, packetDate, line);
+                        _dataEvent.OnParsedLogLine(LogMessageType.MapEffect, line);
                     }
                 }
                 else if (packet.category == Server_ActorControlCategory.LimitBreak505)
