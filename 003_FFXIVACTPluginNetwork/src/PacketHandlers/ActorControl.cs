@@ -58,8 +58,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                         other = _combatantManager.GetCombatantById(otherId);
 
                     string logLine = _logFormat.FormatNetworkDoTMessage(actorId, actor?.Name, false, packet.param1, packet.param2, actor?.CurrentHP, actor?.MaxHP, actor?.CurrentMP, actor?.MaxMP, actor?.PosX, actor?.PosY, actor?.PosZ, actor?.Heading, otherId, other?.Name, packet.param4, other?.CurrentHP, other?.MaxHP, other?.CurrentMP, other?.MaxMP, other?.PosX, other?.PosY, other?.PosZ, other?.Heading);
-                    _logOutput.WriteLine(LogMessageType.AOEActionEffect, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.AOEActionEffect, logLine);
+                    _logOutput.WriteLine(LogMessageType.NetworkDoT, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkDoT, logLine);
                 }
                 else if ((int)packet.category == 1540)
                 {
@@ -70,16 +70,16 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                         other = _combatantManager.GetCombatantById(otherId);
 
                     string logLine = _logFormat.FormatNetworkDoTMessage(actorId, actor?.Name, true, packet.param1, packet.param2, actor?.CurrentHP, actor?.MaxHP, actor?.CurrentMP, actor?.MaxMP, actor?.PosX, actor?.PosY, actor?.PosZ, actor?.Heading, otherId, other?.Name, packet.param4, other?.CurrentHP, other?.MaxHP, other?.CurrentMP, other?.MaxMP, other?.PosX, other?.PosY, other?.PosZ, other?.Heading);
-                    _logOutput.WriteLine(LogMessageType.AOEActionEffect, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.AOEActionEffect, logLine);
+                    _logOutput.WriteLine(LogMessageType.NetworkDoT, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkDoT, logLine);
                 }
                 else if (packet.category == Server_ActorControlCategory.Cancelcast)
                 {
                     // param4 is turned into two flags, one for 0 and one for 1; any other value
                     // leaves both false.
                     string logLine = _logFormat.FormatNetworkCancelMessage(actorId, actor?.Name, packet.param3, _skillList.GetActionNameByID(packet.param3), packet.param4 == 0, packet.param4 == 1);
-                    _logOutput.WriteLine(LogMessageType.Cancelaction, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.Cancelaction, logLine);
+                    _logOutput.WriteLine(LogMessageType.CancelAbility, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.CancelAbility, logLine);
                 }
                 else if (packet.category == Server_ActorControlCategory.Death6)
                 {
@@ -88,8 +88,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     // one who died.
                     Combatant source = _combatantManager.GetCombatantById(sourceId);
                     string logLine = _logFormat.FormatNetworkDeathMessage(actorId, actor?.Name, sourceId, source?.Name);
-                    _logOutput.WriteLine(LogMessageType.NetworkDeath, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkDeath, logLine);
+                    _logOutput.WriteLine(LogMessageType.Death, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.Death, logLine);
                 }
                 else if (packet.category == Server_ActorControlCategory.TargetIcon34)
                 {
@@ -130,8 +130,8 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     Combatant other = _combatantManager.GetCombatantById(otherId);
 
                     string logLine = _logFormat.FormatNetworkTetherMessage(actorId, actor?.Name, otherId, other?.Name, (uint)packet.padding, packet.param1, packet.param2, packet.param3, packet.param4, packet.padding1);
-                    _logOutput.WriteLine(LogMessageType.NetworkTether, packetDate, logLine);
-                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkTether, logLine);
+                    _logOutput.WriteLine(LogMessageType.NetworkTethers, packetDate, logLine);
+                    _dataEvent.OnParsedLogLine(LogMessageType.NetworkTethers, logLine);
                 }
             }
         }
