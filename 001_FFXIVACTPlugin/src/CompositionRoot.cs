@@ -104,10 +104,11 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<Resource.INameResource>(s => s.GetRequiredService<Resource.NameList>());
             services.AddSingleton<Resource.ResourceData>();
             services.AddSingleton<Resource.IResourceData>(s => s.GetRequiredService<Resource.ResourceData>());
+            // End of resources (002).
+
             var provider = services.BuildServiceProvider();
             provider.GetRequiredService<Resource.IResourceData>();
             return provider;
-            // End of resources (002).
         }
     }
 }
