@@ -84,6 +84,12 @@ namespace FFXIV_ACT_Plugin
             }
             // End of network (003).
 
+            // Memory (004): the reader of the game client's memory and the scans that run on it.
+            services.AddSingleton<Memory.ReadMemory>();
+            services.AddSingleton<Memory.ScanCombatants>();
+            services.AddSingleton<Memory.ScanLogBuffer>();
+            services.AddSingleton<Memory.MemoryReader.IReadAntiVirus, Memory.MemoryReader.ReadAntiVirus>();
+
             // Resources (002): each list is one singleton under its class and its interfaces, and
             // is created before returning so it loads on the first ParseSettings push.
             services.AddSingleton<Resource.Abilities>();

@@ -23,6 +23,8 @@ namespace FFXIV_ACT_Plugin
         private ParseMediator _parseMediator;
         private ACTLogTraceListener _traceListener;
         private Network.IScanPackets _scanPackets;
+        private SubsystemBase[] _memorySubsystems;
+        private ThreadHelper[] _memoryThreads;
 
         /// <summary>
         /// The events other plug-ins subscribe to: network messages, parsed log lines, ...
@@ -58,15 +60,30 @@ namespace FFXIV_ACT_Plugin
             ActGlobals.oFormActMain.LogFileChanged += OnLogFileChanged;
             ActGlobals.oFormActMain.LogFilePath = _services.GetRequiredService<LogOutput>().GetLogFileName(DateTime.Now);
 
-            // Network (003): the capture monitor reads the game messages added to a file in the
-            // host's folder on this machine.
+            // Network (003) and memory (004): the capture monitor reads the game messages added to
+            // a file, the memory subsystems the game client's memory image, both in the host's
+            // folder on this machine. Each subscribes to the settings before they are pushed.
             DataSubscription = _services.GetRequiredService<Common.IDataSubscription>();
             _scanPackets = _services.GetRequiredService<Network.IScanPackets>();
-            var memoryScanSettings = new MemoryScanSettings { NetworkMessageFile = Path.Combine(ActGlobals.oFormActMain.AppDataFolder.FullName, "FFXIVNetwork.messages") };
+            _memorySubsystems = new SubsystemBase[] { _services.GetRequiredService<Memory.ReadMemory>(), _services.GetRequiredService<Memory.ScanCombatants>(), _services.GetRequiredService<Memory.ScanLogBuffer>() };
+            var memoryScanSettings = new MemoryScanSettings
+            {
+                NetworkMessageFile = Path.Combine(ActGlobals.oFormActMain.AppDataFolder.FullName, "FFXIVNetwork.messages"),
+                MemoryImageFile = Path.Combine(ActGlobals.oFormActMain.AppDataFolder.FullName, "FFXIVMemory.image"),
+            };
             _services.GetRequiredService<ISettingsManager>().UpdateMemoryScanSettings(memoryScanSettings);
             if (!memoryScanSettings.DisableNetworkScan)
             {
                 _scanPackets.StartScan();
+            }
+
+            // The memory subsystems run on threads of their own.
+            _memoryThreads = new ThreadHelper[_memorySubsystems.Length];
+            for (int i = 0; i < _memorySubsystems.Length; i++)
+            {
+                _memorySubsystems[i].Initialize(this, memoryScanSettings);
+                _memoryThreads[i] = new ThreadHelper();
+                _memoryThreads[i].Initialize(_memorySubsystems[i], null);
             }
 
             pluginStatusText.Text = "FFXIV Plugin Started.";
@@ -83,6 +100,11 @@ namespace FFXIV_ACT_Plugin
 
         public void DeInitPlugin()
         {
+            for (int i = 0; i < _memorySubsystems.Length; i++)
+            {
+                _memoryThreads[i].Uninitialize();
+                _memorySubsystems[i].Uninitialize();
+            }
             _scanPackets.StopScan();
             ActGlobals.oFormActMain.BeforeLogLineRead -= OnBeforeLogLineRead;
             ActGlobals.oFormActMain.OnClear -= _parseMediator.OnClear;

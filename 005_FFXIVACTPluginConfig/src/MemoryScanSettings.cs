@@ -21,5 +21,9 @@ namespace FFXIV_ACT_Plugin.Config
         /// The file on this machine the capture monitor reads game messages from.
         /// </summary>
         public string NetworkMessageFile;
+        /// <summary>
+        /// The memory image file on this machine that stands in for the game client's memory.
+        /// </summary>
+        public string MemoryImageFile;
     }
 }

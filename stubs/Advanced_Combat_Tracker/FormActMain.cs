@@ -153,8 +153,8 @@ namespace Advanced_Combat_Tracker
         }
 
         /// <summary>
-        /// Usage: Advanced_Combat_Tracker.exe [-import log-file] [-network messages-file [-lines
-        /// log-lines-file]] [plug-in.dll]; the default plug-in
+        /// Usage: Advanced_Combat_Tracker.exe [-import log-file] [-memory image-file] [-network
+        /// messages-file] [plug-in.dll]; the default plug-in
         /// is FFXIV_ACT_Plugin.dll beside the exe. With -import the lines of the file are read, the
         /// encounters printed and the window closed; else the plug-in's own log file is read as it
         /// grows, and the encounters are printed when the window is closed.
@@ -169,10 +169,11 @@ namespace Advanced_Combat_Tracker
             {
                 rest.RemoveRange(importIndex, Math.Min(2, rest.Count - importIndex));
             }
-            // Network example: -network messages-file [-lines log-lines-file] feeds recorded game
-            // messages to the plug-in's capture monitor (see TakeOption and FeedNetwork).
+            // Network example: -memory image-file gives the plug-in a memory image of the game
+            // client, -network messages-file feeds recorded game messages to its capture monitor
+            // (see TakeOption, WriteMemoryImage and FeedNetwork).
+            string memoryFile = TakeOption(rest, "-memory");
             string networkFile = TakeOption(rest, "-network");
-            string linesFile = TakeOption(rest, "-lines");
             string pluginFile = rest.Count > 0 ? rest[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FFXIV_ACT_Plugin.dll");
             Type pluginType = Assembly.LoadFrom(pluginFile).GetTypes()
                 .First(t => typeof(IActPluginV1).IsAssignableFrom(t) && !t.IsAbstract);
@@ -197,9 +198,13 @@ namespace Advanced_Combat_Tracker
                     long position = File.Exists(form.LogFilePath) ? new FileInfo(form.LogFilePath).Length : 0;
                     var timer = new Timer { Interval = 500, Enabled = true };
                     timer.Tick += (ts, te) => position = form.ReadNewLines(position);
+                    if (memoryFile != null)
+                    {
+                        form.WriteMemoryImage(memoryFile);
+                    }
                     if (networkFile != null)
                     {
-                        form.FeedNetwork(networkFile, linesFile, timer, () => position);
+                        form.FeedNetwork(networkFile, memoryFile != null, timer, () => position);
                     }
                 }
             };
@@ -220,32 +225,45 @@ namespace Advanced_Combat_Tracker
         }
 
         /// <summary>
-        /// Network example: reads the log lines of linesFile live first, timed now (the memory part
-        /// that would write the combatants is not built yet), then appends the recorded messages to
-        /// the file the plug-in's capture monitor reads (FFXIVNetwork.messages in the settings
-        /// folder), and closes the window once the live log has not grown for three seconds.
+        /// Memory example: writes the image to the file the plug-in reads the game client's memory
+        /// from (FFXIVMemory.image in the settings folder, made when missing).
         /// </summary>
-        private void FeedNetwork(string networkFile, string linesFile, Timer timer, Func<long> position)
+        private void WriteMemoryImage(string imageFile)
         {
-            if (linesFile != null)
-            {
-                foreach (string line in File.ReadLines(linesFile))
-                {
-                    string[] fields = line.Split('|');
-                    fields[1] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz");
-                    ReadLogLine(false, string.Join("|", fields));
-                }
-            }
-            byte[] messages = File.ReadAllBytes(networkFile);
-            using (var source = new FileStream(Path.Combine(AppDataFolder.FullName, "FFXIVNetwork.messages"), FileMode.Append))
-            {
-                source.Write(messages, 0, messages.Length);
-            }
+            Directory.CreateDirectory(AppDataFolder.FullName);
+            File.Copy(imageFile, Path.Combine(AppDataFolder.FullName, "FFXIVMemory.image"), true);
+        }
+
+        /// <summary>
+        /// Network example: appends the recorded messages to the file the plug-in's capture monitor
+        /// reads (FFXIVNetwork.messages in the settings folder, made when missing), after the
+        /// lines of the first memory scan when there is a memory image (or three seconds), and
+        /// closes the window once the live log has not grown for three seconds.
+        /// </summary>
+        private void FeedNetwork(string networkFile, bool afterMemory, Timer timer, Func<long> position)
+        {
+            long start = position();
+            bool fed = false;
             long lastPosition = -1;
             DateTime lastGrowth = DateTime.Now;
             timer.Tick += (ts, te) =>
             {
-                if (position() != lastPosition)
+                if (!fed)
+                {
+                    if (afterMemory && position() == start && DateTime.Now - lastGrowth < TimeSpan.FromSeconds(3))
+                    {
+                        return;
+                    }
+                    byte[] messages = File.ReadAllBytes(networkFile);
+                    Directory.CreateDirectory(AppDataFolder.FullName);
+                    using (var source = new FileStream(Path.Combine(AppDataFolder.FullName, "FFXIVNetwork.messages"), FileMode.Append))
+                    {
+                        source.Write(messages, 0, messages.Length);
+                    }
+                    fed = true;
+                    lastGrowth = DateTime.Now;
+                }
+                else if (position() != lastPosition)
                 {
                     lastPosition = position();
                     lastGrowth = DateTime.Now;

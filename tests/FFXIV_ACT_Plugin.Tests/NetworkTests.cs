@@ -27,7 +27,7 @@ namespace FFXIV_ACT_Plugin.Tests
         private const uint Kai = 0x10000001, Ren = 0x10000002, Dummy = 0x40000010;
         private static readonly string Samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "samples");
 
-        private static unsafe byte[] Bytes<T>(T message) where T : unmanaged
+        internal static unsafe byte[] Bytes<T>(T message) where T : unmanaged
         {
             var bytes = new byte[sizeof(T)];
             fixed (byte* p = bytes)
@@ -37,7 +37,7 @@ namespace FFXIV_ACT_Plugin.Tests
             return bytes;
         }
 
-        private static Server_MessageHeader H(uint actor, Server_MessageType type) => new Server_MessageHeader { ActorID = actor, MessageType = type };
+        internal static Server_MessageHeader H(uint actor, Server_MessageType type) => new Server_MessageHeader { ActorID = actor, MessageType = type };
 
         private static byte[] Control(uint actor, Server_ActorControlCategory category, uint p1 = 0, uint p2 = 0, uint p3 = 0, uint p4 = 0)
             => Bytes(new Server_ActorControl { MessageHeader = H(actor, Server_MessageType.ActorControl), category = category, param1 = p1, param2 = p2, param3 = p3, param4 = p4 });
@@ -50,9 +50,10 @@ namespace FFXIV_ACT_Plugin.Tests
         }
 
         /// <summary>
-        /// The plug-in's services writing their log to a folder of the test's own, and a host window.
+        /// The plug-in's services writing their log to a folder of the test's own and reading the
+        /// game client's memory from an image there, and a host window.
         /// </summary>
-        private sealed class Network : IDisposable
+        internal sealed class Network : IDisposable
         {
             public readonly ServiceProvider Services = CompositionRoot.Build();
             public readonly string Folder = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
@@ -60,6 +61,7 @@ namespace FFXIV_ACT_Plugin.Tests
             public readonly FormActMain Host = new FormActMain();
             public ScanPackets Scanner => Services.GetRequiredService<ScanPackets>();
             public string Source => Path.Combine(Folder, "source.messages");
+            public string Image => Path.Combine(Folder, "client.image");
             private long _epoch = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
             public Network()
@@ -69,7 +71,8 @@ namespace FFXIV_ACT_Plugin.Tests
                 settings.UpdateParseSettings(new ParseSettings());
                 Services.GetRequiredService<LogOutput>();
                 Services.GetRequiredService<ScanPackets>();
-                settings.UpdateMemoryScanSettings(new MemoryScanSettings { LogFileFolder = Folder, NetworkMessageFile = Source });
+                Services.GetRequiredService<ReadMemory>();
+                settings.UpdateMemoryScanSettings(new MemoryScanSettings { LogFileFolder = Folder, NetworkMessageFile = Source, MemoryImageFile = Image });
             }
 
             public void Send(params byte[][] messages)
@@ -87,13 +90,22 @@ namespace FFXIV_ACT_Plugin.Tests
             }
 
             /// <summary>
-            /// The sample's combatant lines (timed now), then the lines the handlers wrote.
+            /// One pass of each memory scan over the client's image as it is now.
             /// </summary>
-            public void Parse()
+            public void ScanMemory()
+            {
+                Services.GetRequiredService<ReadMemory>().Attach();
+                Services.GetRequiredService<ScanCombatants>().Scan();
+                Services.GetRequiredService<ScanLogBuffer>().Scan();
+            }
+
+            /// <summary>
+            /// The parser reads the lines written so far (from the given one on) as live lines.
+            /// </summary>
+            public void Parse(int from = 0)
             {
                 var mediator = Services.GetRequiredService<ParseMediator>();
-                string now = DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-ddTHH:mm:ss.fffzzz");
-                foreach (string line in File.ReadLines(Path.Combine(Samples, "sample.lines")).Select(l => l.Replace("2000-01-01T00:00:00.000+00:00", now)).Concat(Lines()))
+                foreach (string line in Lines().Skip(from))
                 {
                     mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
                 }
@@ -113,24 +125,27 @@ namespace FFXIV_ACT_Plugin.Tests
         {
             using (var n = new Network())
             {
-                n.Scanner.StartScan();
                 Directory.CreateDirectory(n.Folder);
+                File.Copy(Path.Combine(Samples, "sample.memory"), n.Image);
+                n.ScanMemory();
+                n.Scanner.StartScan();
                 File.WriteAllBytes(n.Source, File.ReadAllBytes(Path.Combine(Samples, "sample.messages")));
-                for (int i = 0; i < 100 && n.Lines().Length < 13; i++)
+                for (int i = 0; i < 100 && n.Lines().Length < 21; i++)
                 {
                     Thread.Sleep(100);
                 }
                 n.Scanner.StopScan();
 
                 string[] lines = n.Lines();
-                Assert.Equal(new[] { 6, 7, 7, 8, 10, 17, 27, 29, 10, 6, 9, 7, 11 }, lines.Select(l => int.Parse(l.Split('|')[0])));
+                Assert.Equal(new[] { 1, 2, 3, 3, 3, 5, 0, 0, 6, 7, 7, 8, 10, 17, 27, 29, 10, 6, 9, 7, 11 }, lines.Select(l => int.Parse(l.Split('|')[0])));
                 Assert.Equal((int)NetworkValidateEnum.OK, n.Scanner.IsNetworkDataValid());
-                string[] crit = lines[2].Split('|');
-                Assert.Equal(new[] { "10000001", "", "4B", "true thrust", "40000010", "", "2003", "9C40000", "0", "0" }, crit.Skip(2).Take(10));
+                string[] crit = lines[10].Split('|');
+                Assert.Equal(new[] { "10000001", "Kai Tama", "4B", "true thrust", "40000010", "Striking Dummy", "2003", "9C40000", "0", "0" }, crit.Skip(2).Take(10));
+                Assert.Equal(new[] { "50000", "50000" }, crit.Skip(24).Take(2));
                 Assert.Equal(new[] { "00000002", "0" }, crit.Skip(44).Take(2));
-                string[] tick = lines[4].Split('|');
-                Assert.Equal(new[] { "40000010", "", "DoT", "B3", "1C2" }, tick.Skip(2).Take(5));
-                Assert.Equal("10000002", tick[17]);
+                string[] tick = lines[12].Split('|');
+                Assert.Equal(new[] { "40000010", "Striking Dummy", "DoT", "B3", "1C2" }, tick.Skip(2).Take(5));
+                Assert.Equal(new[] { "10000002", "Ren Tama" }, tick.Skip(17).Take(2));
 
                 n.Parse();
                 Assert.Empty(n.Messages);
@@ -139,10 +154,10 @@ namespace FFXIV_ACT_Plugin.Tests
                 Assert.Equal(new[] { 1800L }, encounter.Actions.Where(a => a.Tags != null && a.Tags.ContainsKey("DirectHit")).Select(a => a.Damage));
                 Assert.Equal(new[] { 450L, 460L }, encounter.Actions.Where(a => a.SwingType == (int)SwingType.DoT).Select(a => a.Damage));
                 Assert.Equal("Ren Tama", encounter.Actions.First(a => a.SwingType == (int)SwingType.DoT).Attacker);
-                Assert.Equal(6900, encounter.Actions.Where(a => a.Attacker == "Kai Tama" && a.Damage > 0).Sum(a => a.Damage));
+                Assert.Equal(6900, encounter.Actions.Where(a => a.Attacker == ActGlobals.charName && a.Damage > 0).Sum(a => a.Damage));
                 Assert.Equal("Interrupted", encounter.Actions.Single(a => a.Damage == CombatAction.NoDamage).Special);
                 CombatAction death = encounter.Actions.Single(a => a.Damage == CombatAction.Death);
-                Assert.Equal(("Kai Tama", "Striking Dummy"), (death.Attacker, death.Victim));
+                Assert.Equal((ActGlobals.charName, "Striking Dummy"), (death.Attacker, death.Victim));
             }
         }
 

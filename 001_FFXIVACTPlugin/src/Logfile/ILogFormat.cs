@@ -71,5 +71,32 @@ namespace FFXIV_ACT_Plugin.Logfile
         /// NetworkUpdateHp: 2 actor id, 3 name, 4-13 the actor's HP block.
         /// </summary>
         string FormatUpdateHpMpTp(uint actorId, string actorName, uint currentHp, uint? maxHp, uint currentMp, uint? maxMp, float? posX, float? posY, float? posZ, float? heading);
+
+        /// <summary>
+        /// ChangeZone: 2 zone id, 3 zone name.
+        /// </summary>
+        string FormatChangeZoneMessage(uint zoneId, string zoneName);
+
+        /// <summary>
+        /// ChangePrimaryPlayer: 2 player id, 3 name.
+        /// </summary>
+        string FormatChangePrimaryPlayerMessage(uint playerId, string playerName);
+
+        /// <summary>
+        /// AddCombatant/RemoveCombatant: 2 id, 3 name, 4 job, 5 level, 6 owner id, 7 world id (all
+        /// hex), 8 world name, 9 BNpcName id, 10 BNpc id, 11 HP, 12 max HP, 13 MP, 14 max MP (all
+        /// decimal).
+        /// </summary>
+        string FormatCombatantMessage(uint id, string name, byte job, byte level, uint ownerId, ushort worldId, string worldName, uint bnpcNameId, uint bnpcId, uint currentHp, uint maxHp, uint currentMp, uint maxMp);
+
+        /// <summary>
+        /// PartyList: 2 party size (decimal), then each member id, the party's first.
+        /// </summary>
+        string FormatPartyListMessage(int partySize, uint[] memberIds);
+
+        /// <summary>
+        /// LogLine: 2 event type (four hex digits), 3 speaker, 4 text.
+        /// </summary>
+        string FormatChatLogMessage(uint eventType, string speaker, string text);
     }
 }

@@ -86,6 +86,31 @@ namespace FFXIV_ACT_Plugin.Logfile
             return Join(Id(actorId), actorName, HpBlock(currentHp, maxHp, currentMp, maxMp, posX, posY, posZ, heading));
         }
 
+        public string FormatChangeZoneMessage(uint zoneId, string zoneName)
+        {
+            return Join(Hex(zoneId), zoneName);
+        }
+
+        public string FormatChangePrimaryPlayerMessage(uint playerId, string playerName)
+        {
+            return Join(Id(playerId), playerName);
+        }
+
+        public string FormatCombatantMessage(uint id, string name, byte job, byte level, uint ownerId, ushort worldId, string worldName, uint bnpcNameId, uint bnpcId, uint currentHp, uint maxHp, uint currentMp, uint maxMp)
+        {
+            return Join(Id(id), name, Hex(job), Hex(level), Id(ownerId), Hex(worldId), worldName, bnpcNameId, bnpcId, currentHp, maxHp, currentMp, maxMp);
+        }
+
+        public string FormatPartyListMessage(int partySize, uint[] memberIds)
+        {
+            return memberIds.Length == 0 ? Join(partySize) : Join(partySize, string.Join("|", memberIds.Select(Id)));
+        }
+
+        public string FormatChatLogMessage(uint eventType, string speaker, string text)
+        {
+            return Join(eventType.ToString("X4"), speaker, text);
+        }
+
         /// <summary>
         /// Ten fields: HP, max HP, MP, max MP, two TP fields (not known, left empty), position and
         /// heading.

@@ -5,6 +5,13 @@ namespace FFXIV_ACT_Plugin.Common.Models
     /// </summary>
     public class Combatant
     {
+        public uint ID { get; set; }
+        public uint OwnerID { get; set; }
+        public uint BNpcID { get; set; }
+        public uint BNpcNameID { get; set; }
+        public byte Job { get; set; }
+        public byte Level { get; set; }
+        public ushort WorldID { get; set; }
         public string Name { get; set; }
         public uint CurrentHP { get; set; }
         public uint MaxHP { get; set; }
