@@ -153,11 +153,12 @@ namespace Advanced_Combat_Tracker
         }
 
         /// <summary>
-        /// Usage: Advanced_Combat_Tracker.exe [-import log-file] [-memory image-file] [-network
-        /// messages-file] [plug-in.dll]; the default plug-in
+        /// Usage: Advanced_Combat_Tracker.exe [-import log-file] [-memory image-file | -network
+        /// messages-file]... [plug-in.dll]; the default plug-in
         /// is FFXIV_ACT_Plugin.dll beside the exe. With -import the lines of the file are read, the
         /// encounters printed and the window closed; else the plug-in's own log file is read as it
-        /// grows, and the encounters are printed when the window is closed.
+        /// grows, and the encounters are printed when the window is closed (after the last -memory
+        /// and -network step, see RunSteps).
         /// </summary>
         [STAThread]
         public static void Main(string[] args)
@@ -169,11 +170,22 @@ namespace Advanced_Combat_Tracker
             {
                 rest.RemoveRange(importIndex, Math.Min(2, rest.Count - importIndex));
             }
-            // Network example: -memory image-file gives the plug-in a memory image of the game
-            // client, -network messages-file feeds recorded game messages to its capture monitor
-            // (see TakeOption, WriteMemoryImage and FeedNetwork).
-            string memoryFile = TakeOption(rest, "-memory");
-            string networkFile = TakeOption(rest, "-network");
+            // Network example: each -memory image-file gives the plug-in a memory image of the game
+            // client, each -network messages-file feeds recorded game messages to its capture
+            // monitor, in the order given.
+            var steps = new List<(string option, string file)>();
+            for (int i = 0; i + 1 < rest.Count;)
+            {
+                if (rest[i] == "-memory" || rest[i] == "-network")
+                {
+                    steps.Add((rest[i], rest[i + 1]));
+                    rest.RemoveRange(i, 2);
+                }
+                else
+                {
+                    i++;
+                }
+            }
             string pluginFile = rest.Count > 0 ? rest[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FFXIV_ACT_Plugin.dll");
             Type pluginType = Assembly.LoadFrom(pluginFile).GetTypes()
                 .First(t => typeof(IActPluginV1).IsAssignableFrom(t) && !t.IsAbstract);
@@ -198,13 +210,9 @@ namespace Advanced_Combat_Tracker
                     long position = File.Exists(form.LogFilePath) ? new FileInfo(form.LogFilePath).Length : 0;
                     var timer = new Timer { Interval = 500, Enabled = true };
                     timer.Tick += (ts, te) => position = form.ReadNewLines(position);
-                    if (memoryFile != null)
+                    if (steps.Count > 0)
                     {
-                        form.WriteMemoryImage(memoryFile);
-                    }
-                    if (networkFile != null)
-                    {
-                        form.FeedNetwork(networkFile, memoryFile != null, timer, () => position);
+                        form.RunSteps(steps, timer, () => position);
                     }
                 }
             };
@@ -212,67 +220,61 @@ namespace Advanced_Combat_Tracker
             form.PrintEncounters(Console.Out);
         }
 
-        private static string TakeOption(List<string> args, string name)
-        {
-            int index = args.IndexOf(name);
-            if (index < 0 || index + 1 >= args.Count)
-            {
-                return null;
-            }
-            string value = args[index + 1];
-            args.RemoveRange(index, 2);
-            return value;
-        }
-
         /// <summary>
-        /// Memory example: writes the image to the file the plug-in reads the game client's memory
-        /// from (FFXIVMemory.image in the settings folder, made when missing).
+        /// Network example, one step at a time (the settings folder is made when missing):
+        /// -memory writes the image to the file the plug-in reads the game client's memory from
+        /// (FFXIVMemory.image in the settings folder) and waits for the lines of its scan (three
+        /// seconds at most); -network appends the recorded messages to the file the capture monitor
+        /// reads (FFXIVNetwork.messages) and waits until the last one is due and the live log has
+        /// not grown for three seconds. The window closes after the last step.
         /// </summary>
-        private void WriteMemoryImage(string imageFile)
+        private void RunSteps(List<(string option, string file)> steps, Timer timer, Func<long> position)
         {
             Directory.CreateDirectory(AppDataFolder.FullName);
-            File.Copy(imageFile, Path.Combine(AppDataFolder.FullName, "FFXIVMemory.image"), true);
-        }
-
-        /// <summary>
-        /// Network example: appends the recorded messages to the file the plug-in's capture monitor
-        /// reads (FFXIVNetwork.messages in the settings folder, made when missing), after the
-        /// lines of the first memory scan when there is a memory image (or three seconds), and
-        /// closes the window once the live log has not grown for three seconds.
-        /// </summary>
-        private void FeedNetwork(string networkFile, bool afterMemory, Timer timer, Func<long> position)
-        {
-            long start = position();
-            bool fed = false;
-            long lastPosition = -1;
+            int next = 0;
+            long lastPosition = position();
             DateTime lastGrowth = DateTime.Now;
+            Func<bool> ready = () => true;
             timer.Tick += (ts, te) =>
             {
-                if (!fed)
-                {
-                    if (afterMemory && position() == start && DateTime.Now - lastGrowth < TimeSpan.FromSeconds(3))
-                    {
-                        return;
-                    }
-                    byte[] messages = File.ReadAllBytes(networkFile);
-                    Directory.CreateDirectory(AppDataFolder.FullName);
-                    using (var source = new FileStream(Path.Combine(AppDataFolder.FullName, "FFXIVNetwork.messages"), FileMode.Append))
-                    {
-                        source.Write(messages, 0, messages.Length);
-                    }
-                    fed = true;
-                    lastGrowth = DateTime.Now;
-                }
-                else if (position() != lastPosition)
+                if (position() != lastPosition)
                 {
                     lastPosition = position();
                     lastGrowth = DateTime.Now;
                 }
-                else if (DateTime.Now - lastGrowth > TimeSpan.FromSeconds(3))
+                if (!ready())
+                {
+                    return;
+                }
+                if (next == steps.Count)
                 {
                     timer.Enabled = false;
                     Close();
+                    return;
                 }
+                var (option, file) = steps[next++];
+                DateTime started = DateTime.Now;
+                long startPosition = position();
+                if (option == "-memory")
+                {
+                    File.Copy(file, Path.Combine(AppDataFolder.FullName, "FFXIVMemory.image"), true);
+                    ready = () => position() != startPosition || DateTime.Now - started > TimeSpan.FromSeconds(3);
+                    return;
+                }
+                byte[] messages = File.ReadAllBytes(file);
+                using (var source = new FileStream(Path.Combine(AppDataFolder.FullName, "FFXIVNetwork.messages"), FileMode.Append))
+                {
+                    source.Write(messages, 0, messages.Length);
+                }
+                // Each record is int32 length, int32 milliseconds from the start, the message.
+                int last = 0;
+                for (int offset = 0; offset + 8 <= messages.Length; offset += 8 + BitConverter.ToInt32(messages, offset))
+                {
+                    last = Math.Max(last, BitConverter.ToInt32(messages, offset + 4));
+                }
+                DateTime due = started.AddMilliseconds(last);
+                lastGrowth = started;
+                ready = () => DateTime.Now > due && DateTime.Now - lastGrowth > TimeSpan.FromSeconds(3);
             };
         }
 
