@@ -4,7 +4,7 @@
 004_FFXIVACTPluginMemory/src/Models (Global/* for a 64-bit client, *32 for a 32-bit one).
 Edit ZONE, COMBATANTS, PARTY and CHAT below to make an image by hand;
 run: python3 make_memory.py [--32] [out-file]"""
-import struct, sys
+import os, struct, sys
 
 KAI, REN, DUMMY = 0x10000001, 0x10000002, 0x40000010   # ids as in sample.messages
 
@@ -83,5 +83,7 @@ if __name__ == '__main__':
     args = sys.argv[1:]
     bits = 32 if '--32' in args else 64
     args = [a for a in args if a != '--32']
-    with open(args[0] if args else 'sample.memory', 'wb') as f:
+    out = args[0] if args else 'sample.memory'
+    with open(out + '.new', 'wb') as f:      # replaced whole, so that a running host never reads half an image
         f.write(image(bits))
+    os.replace(out + '.new', out)

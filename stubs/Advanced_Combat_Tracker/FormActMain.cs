@@ -257,7 +257,11 @@ namespace Advanced_Combat_Tracker
                 long startPosition = position();
                 if (option == "-memory")
                 {
-                    File.Copy(file, Path.Combine(AppDataFolder.FullName, "FFXIVMemory.image"), true);
+                    // Replaced whole, so that the plug-in never reads half an image.
+                    string image = Path.Combine(AppDataFolder.FullName, "FFXIVMemory.image");
+                    File.Copy(file, image + ".new", true);
+                    File.Delete(image);
+                    File.Move(image + ".new", image);
                     ready = () => position() != startPosition || DateTime.Now - started > TimeSpan.FromSeconds(3);
                     return;
                 }

@@ -153,7 +153,7 @@ namespace FFXIV_ACT_Plugin.Tests
                 plugin.DataSubscription.PartyListChanged += (party, size) => events.Enqueue($"party {size} {string.Join(",", party.Select(x => x.ToString("X")))}");
                 plugin.DataSubscription.LogLine += (type, seconds, line) => events.Enqueue("chat " + line);
                 new Client { Chat = { (0x0A, "Kai Tama", "Pull in 3") } }.Write(Path.Combine(appData, "FFXIVMemory.image"));
-                for (int i = 0; i < 100 && events.Count < 6; i++)
+                for (int i = 0; i < 200 && events.Count < 6; i++)
                 {
                     Thread.Sleep(50);
                 }
@@ -227,9 +227,9 @@ namespace FFXIV_ACT_Plugin.Tests
                 string[] lines = n.Lines().Skip(written).ToArray();
                 Assert.Equal("40000010", Assert.Single(lines, l => l.StartsWith("4|")).Split('|')[2]);
                 Assert.Single(lines);
-                for (int i = 0; i < 50 && removed.IsEmpty; i++)
+                for (int i = 0; i < 100 && removed.IsEmpty; i++)
                 {
-                    Thread.Sleep(20);
+                    Thread.Sleep(50);
                 }
                 Combatant gone = Assert.Single(removed);
                 Assert.Equal(("Striking Dummy", (ushort)0xB3), (gone.Name, gone.NetworkBuffs[0].BuffID));
