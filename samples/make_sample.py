@@ -8,7 +8,7 @@ import struct, sys
 OP = dict(Ability1=0x0101, Ability8=0x0108, ActorCast=0x0201, ActorControl=0x0301,
           ActorControlTarget=0x0303, StatusEffectList=0x0501, EffectResult=0x0601,
           UpdateHpMpTp=0x0701, Waymark=0x0901)
-KAI, REN, DUMMY = 0x10000001, 0x10000002, 0x40000010   # ids as in sample.lines
+KAI, REN, DUMMY = 0x10000001, 0x10000002, 0x40000010   # ids as in sample.memory
 
 
 def header(actor, opcode):
