@@ -83,11 +83,12 @@ namespace FFXIV_ACT_Plugin.Memory
 
             IntPtr[] table = _readMemory.ReadCombatantTable(CombatantTableSlots);
             var combatants = new List<Combatant>();
+            var ids = new HashSet<uint>();
             Combatant player = null;
             for (int i = 0; i < table.Length; i++)
             {
                 Combatant combatant = table[i] == IntPtr.Zero ? null : _readMemory.ReadCombatant(table[i]);
-                if (combatant == null || combatant.ID == 0 || combatant.ID == 0xE0000000 || combatants.Any(x => x.ID == combatant.ID))
+                if (combatant == null || combatant.ID == 0 || combatant.ID == 0xE0000000 || !ids.Add(combatant.ID))
                     continue;
                 combatants.Add(combatant);
                 if (i == 0)
@@ -128,7 +129,7 @@ namespace FFXIV_ACT_Plugin.Memory
                     WriteCombatant(LogMessageType.AddCombatant, now, known);
             }
 
-            foreach (uint id in _combatantManager.Combatants.Keys.Where(id => !combatants.Any(x => x.ID == id)).ToList())
+            foreach (uint id in _combatantManager.Combatants.Keys.Where(id => !ids.Contains(id)).ToList())
             {
                 if (_combatantManager.Combatants.TryRemove(id, out Combatant gone))
                 {
