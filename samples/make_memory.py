@@ -46,6 +46,10 @@ def image(bits):
         struct.pack_into('<' + fmt, mem, address - BASE, *values)
 
     table, zone, party, log = alloc(TABLE_SLOTS * struct.calcsize(L['ptr'])), alloc(0x1C), alloc(L['party']), alloc(0x78)
+    entries = [struct.pack('<IIB', seconds, event_type, 0x1F) + speaker.encode('utf-8') + b'\x1f' + text.encode('utf-8')
+               for seconds, event_type, speaker, text in CHAT]
+    # the chat log's arrays come before the combatant records, so that editing these does not move them
+    lengths, messages = alloc(4 * len(entries)), alloc(sum(map(len, entries)))
     put(zone, 'I', ZONE)
     for i, (cid, name, job, level, owner, world, bnpcname, bnpc, hp, max_hp, mp, (x, y, z, heading)) in enumerate(COMBATANTS):
         record = alloc(L['size'])
@@ -66,9 +70,6 @@ def image(bits):
         put(party + i * L['entry'] + L['entry_name'], '64s', name.encode('utf-8'))
     put(party + L['party_flag'], 'B', flag)
     put(party + L['party_size'], 'B', size)
-    entries = [struct.pack('<IIB', seconds, event_type, 0x1F) + speaker.encode('utf-8') + b'\x1f' + text.encode('utf-8')
-               for seconds, event_type, speaker, text in CHAT]
-    lengths, messages = alloc(4 * len(entries)), alloc(sum(map(len, entries)))
     end = 0
     for i, entry in enumerate(entries):
         put(messages + end, '%ds' % len(entry), entry)
