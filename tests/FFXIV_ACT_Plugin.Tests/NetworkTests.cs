@@ -86,7 +86,17 @@ namespace FFXIV_ACT_Plugin.Tests
             public string[] Lines()
             {
                 string file = Services.GetRequiredService<LogOutput>().GetLogFileName(DateTime.Now);
-                return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
+                var lines = new List<string>();
+                if (!File.Exists(file))
+                    return lines.ToArray();
+                // Shared for writing, as the host tails it: a read must not refuse the plug-in's append.
+                using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                        lines.Add(line);
+                }
+                return lines.ToArray();
             }
 
             /// <summary>
