@@ -776,12 +776,13 @@ namespace FFXIV_ACT_Plugin
         }
 
         /// <summary>
-        /// Column 3 is the "Edit Color" button column. The chosen colour only changes the grid
-        /// cell. It reaches m_ColorConfig through Apply Colors or SaveSettings.
+        /// Column 3 is the "Edit Color" button column; its header (row -1) opens nothing. The
+        /// chosen colour only changes the grid cell. It reaches m_ColorConfig through Apply Colors
+        /// or SaveSettings.
         /// </summary>
         void dgvColors_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == 3)
+            if (e.ColumnIndex == 3 && e.RowIndex >= 0)
             {
                 OverlayType type;
 

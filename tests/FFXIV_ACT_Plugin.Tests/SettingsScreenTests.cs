@@ -99,6 +99,19 @@ namespace FFXIV_ACT_Plugin.Tests
         }
 
         [Fact]
+        public void EditColorHeaderClickOpensNoDialog()
+        {
+            OverlaySettingsPropertyPage page = Start();
+            DataGridView dgv = Find<DataGridView>(page, "dgvTarget");
+
+            // The grid's handler as the host's grid raises it for the column header (row -1).
+            typeof(OverlaySettingsPropertyPage).GetMethod("dgvColors_CellContentClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(page, new object[] { dgv, new DataGridViewCellEventArgs(3, -1) });
+
+            Assert.Equal("Red", dgv.Rows[0].Cells[2].Value);
+        }
+
+        [Fact]
         public void FirstRunFillsTheDefaults()
         {
             OverlaySettingsPropertyPage page = Start();

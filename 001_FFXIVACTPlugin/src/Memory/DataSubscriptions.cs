@@ -74,13 +74,20 @@ namespace FFXIV_ACT_Plugin.Memory
         
         /// <summary>
         /// Every BeginInvoke must be paired with an EndInvoke to complete the call. Reflection is
-        /// used because one callback serves all delegate types. A handler's exception is rethrown
-        /// here on the pool thread, wrapped by Invoke.
+        /// used because one callback serves all delegate types. A handler's exception surfaces
+        /// here, wrapped by Invoke, and is traced rather than rethrown on the pool thread.
         /// </summary>
         private void DelegateCallback(IAsyncResult ar)
         {
             Object d = (ar as AsyncResult).AsyncDelegate;
-            d.GetType().GetMethod("EndInvoke").Invoke(d, new object[] { ar });
+            try
+            {
+                d.GetType().GetMethod("EndInvoke").Invoke(d, new object[] { ar });
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine("Exception in DataSubscriptions: " + ex, "FFXIV_ACT_Plugin");
+            }
         }
     }
 }
