@@ -39,8 +39,7 @@ namespace FFXIV_ACT_Plugin.Resource
                 case 5:/*EN + US*/
                     m_you = "you";
                     // Entries are lower case because FixCombatantName lowers names before
-                    // matching. The mixed-case "mondstein-Karfunkel" in the German list can never
-                    // equal a lowered name.
+                    // matching.
                     m_PetNames = new List<string>()
                     {
                             "garuda-egi",
@@ -128,7 +127,7 @@ namespace FFXIV_ACT_Plugin.Resource
                             "smaragd-karfunkel",
                             "topas-karfunkel",
                             "rubin-karfunkel",
-                            "mondstein-Karfunkel",
+                            "mondstein-karfunkel",
                             "selbstschuss-gyrocopter turm",
                             "selbstschuss-gyrocopter läufer",
                             "automaton dame",

@@ -89,6 +89,16 @@ namespace FFXIV_ACT_Plugin.Tests
             }
         }
 
+        [Fact]
+        public void GermanPetNamesMatchTheFixedName()
+        {
+            using (var services = Load(3))
+            {
+                var names = services.GetRequiredService<INameResource>();
+                Assert.Contains(names.FixCombatantName("Mondstein-Karfunkel"), names.PetNames);
+            }
+        }
+
         [Theory]
         [InlineData(1398u, true, false)]
         [InlineData(3666u, true, true)]
