@@ -52,9 +52,9 @@ namespace FFXIV_ACT_Plugin.Network
 
             for (int i = 0; i < effectCount; i++)
             {
-                // Effect id, unknown1 shifted by 6 and EffectIndex shifted by 24 are added, not
-                // masked, so the fields can overlap.
-                packet[4 + (i * 4)] = (uint)(effects[i].EffectID + (effects[i].unknown1 << 6) + (effects[i].EffectIndex << 24));
+                // Effect id, unknown1 shifted by 16 and EffectIndex shifted by 24 are added, each
+                // in its own bits.
+                packet[4 + (i * 4)] = (uint)(effects[i].EffectID + (effects[i].unknown1 << 16) + (effects[i].EffectIndex << 24));
                 packet[4 + (i * 4) + 1] = effects[i].unknown2 + (uint)(effects[i].unknown3 << 16);
                 // Stores the float's bit pattern, not its value, e.g. 1.0f becomes 0x3F800000.
                 packet[4 + (i * 4) + 2] = BitConverter.ToUInt32(BitConverter.GetBytes(effects[i].duration), 0);
