@@ -23,10 +23,10 @@ namespace FFXIV_ACT_Plugin.Memory.MemoryReader
                     {
                         if (regKeySoftware != null)
                         {
-                            // A missing DISPLAYNAME still adds a null entry, so callers may see
-                            // nulls.
+                            // A provider without a DISPLAYNAME names no product and is skipped.
                             string displayName = regKeySoftware.GetValue("DISPLAYNAME")?.ToString();
-                            list.Add(displayName);
+                            if (displayName != null)
+                                list.Add(displayName);
                         }
                     }
                 }
