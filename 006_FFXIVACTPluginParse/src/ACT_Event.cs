@@ -278,8 +278,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 attack.Tags.Add("overheal", entry.overhealAmount.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             // amtlowbyte and critlowbyte come from the buff entry's bytes when they are above
-            // zero. Otherwise they fall back to the DoT fields. The crit branch checks
-            // DoTAmtLowByte but then reads DoTCritLowByte.Value.
+            // zero. Otherwise they fall back to the DoT fields.
             if ((entry as BuffEntry)?.AmountByte > 0)
             {
                 attack.Tags.Add("amtlowbyte", (entry as BuffEntry).AmountByte.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -296,7 +295,7 @@ namespace FFXIV_ACT_Plugin.Parse
             {
                 attack.Tags.Add("critlowbyte", (entry as BuffEntry).CritByte.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
-            else if (entry.DoTAmtLowByte != null)
+            else if (entry.DoTCritLowByte != null)
             {
                 attack.Tags.Add("critlowbyte", entry.DoTCritLowByte.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 attack.Tags.Add("dotPotency", entry.Potency.ToString(System.Globalization.CultureInfo.InvariantCulture));

@@ -269,10 +269,9 @@ namespace FFXIV_ACT_Plugin.Parse
 
             lock (_UntrackedBuffs)
             {
-                // SingleOrDefault returns null when there is no match and throws
-                // InvalidOperationException when the list holds two or more entries with this
-                // BuffID.
-                result = _UntrackedBuffs.Where(x => x.BuffID == BuffID).SingleOrDefault();
+                // Null when there is no match; with two or more entries with this BuffID the
+                // newest is returned.
+                result = _UntrackedBuffs.Where(x => x.BuffID == BuffID).LastOrDefault();
             }
 
             return result;

@@ -111,7 +111,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 {
                     // Brutal Shell granted through Heart of Corundum has no heal on that action,
                     // so the heal from the source's newest Brutal Shell application is used.
-                    var shellHealEffect = source.StatusEffects.OrderByDescending(x => x.Timestamp).FirstOrDefault(x => x.StatusId == StatusId.BrutalShell)?.ActionEffect.Effects?.OfType<HealEffectEntry>().FirstOrDefault();
+                    var shellHealEffect = source.StatusEffects.OrderByDescending(x => x.Timestamp).FirstOrDefault(x => x.StatusId == StatusId.BrutalShell)?.ActionEffect?.Effects?.OfType<HealEffectEntry>().FirstOrDefault();
                     if (shellHealEffect != null)
                     {
                         entry.Amount = (uint)((shellHealEffect.Value * effect.Definition.DamageShield.Amount) / 100.0);

@@ -50,9 +50,9 @@ namespace FFXIV_ACT_Plugin.Parse
                 _dotSimulator.ProcessTick(state, evt.Timestamp, evt.Type == DeferredEvent.EventType.HoT, evt.TargetId, evt.StatusId, evt.Amount,
                                              evt.TargetCurrentHp, evt.TargetMaxHp,
                                              evt.SourceId);
-                // Removes every queued event matching status, type and amount, including
-                // duplicates of this one, so the same tick is not simulated again later.
-                combatant.DeferredEvents.RemoveAll(x => x.StatusId == evt.StatusId && x.Type == evt.Type && x.Amount == evt.Amount);
+                // Removes only this event, so the same tick is not simulated again later while
+                // other ticks of equal amount stay queued.
+                combatant.DeferredEvents.Remove(evt);
             }
         }
     }

@@ -180,10 +180,6 @@ namespace FFXIV_ACT_Plugin.Parse
 				}
 				else
 					damageState.SimulatedAmount = unitAmation;
-				
-				// Amounts above 0x1000 get one extra 256 step added to the reconstructed value.
-				if (damageState.SimulatedAmount > 0x1000)
-					damageState.SimulatedAmount += 0x100;
 			}
 		}
 		

@@ -9,7 +9,7 @@ namespace FFXIV_ACT_Plugin.Parse
 		/// <summary>
 		/// Passing erase=true wipes all state; passing false runs Clean with DateTime.MaxValue,
 		/// which always passes the interval check since MaxValue minus any recorded clean time
-		/// exceeds 5000 ms.
+		/// exceeds 5000 ms. The clean time is then set back, so the next line cleans again.
 		/// </summary>
 		public void Reset( bool erase )
 		{
@@ -24,6 +24,7 @@ namespace FFXIV_ACT_Plugin.Parse
 			else
 			{
 				Clean( DateTime.MaxValue );
+				_lastCleanTime = DateTime.MinValue;
 			}
 		}
 

@@ -272,6 +272,7 @@ namespace FFXIV_ACT_Plugin.Parse
                             var buffEffectiveness = _combatantHistory.CalculatePotencyBuffEffect(500M, entry.Actor, entry.Target, entry.buff.name + " (*)", null, entry.buff.proc, entry.Timestamp, 0, SwingTypeEnum.Healing, entry.ZoneID, out entry.effects);
                             entry.amount = (long)Math.Round(buffMaxAmount * buffEffectiveness);
                         }
+                        entry.DamageType = "DamageShield";
                     }
                     else
                     {

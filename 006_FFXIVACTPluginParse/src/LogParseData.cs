@@ -90,7 +90,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 case LogMessageType.ActionEffect8:
                     // Fields 8 to 23 are copied unconditionally below, so shorter lines are
                     // rejected before any field is read.
-                    if (data.Length < 25)
+                    if (data.Length < 24)
                     {
                         Trace.WriteLine("Invalid log line: " + String.Join("|", data), "FFXIV_ACT_Plugin");
                         return false;
@@ -286,6 +286,7 @@ namespace FFXIV_ACT_Plugin.Parse
                                 }
                             }
                             _combatantHistory.RecalculateCombatantPotency(entry2);
+                            bDamageProcessed = true;
                         }
                     }
                     else if (entry2.swingtype == SwingTypeEnum.Healing)
@@ -327,9 +328,9 @@ namespace FFXIV_ACT_Plugin.Parse
                         else if (!bHealingProcessed && entry.skill != null && entry.skill.absorb != null && (entry.amount * entry.skill.absorb.percent / 100) == entry2.amount)
                         {
                             // absorb switch
-                            entry.ActorID = entry.TargetID;
-                            entry.Actor = entry.Target;
-                            entry.DamageType = "absorb";
+                            entry2.ActorID = entry2.TargetID;
+                            entry2.Actor = entry2.Target;
+                            entry2.DamageType = "absorb";
                             bHealingProcessed = true;
                         }
                         else
@@ -692,7 +693,7 @@ namespace FFXIV_ACT_Plugin.Parse
             }
 
             entry.SkillID = Convert.ToUInt32(data[4], 16);
-            entry.skillname = this._resourceData.GetSkillNameByID(entry.SkillID).ToLower();
+            entry.skillname = (this._resourceData.GetSkillNameByID(entry.SkillID) ?? "").ToLower();
             entry.skill = _resourceData.AbilityResource.GetAbilityByID(entry.SkillID);
             if (entry.skill != null && entry.skill.heal != null)
             {
@@ -788,14 +789,15 @@ namespace FFXIV_ACT_Plugin.Parse
                 // data[7] & data[8] are current & max hp
                 int overhealAmount = 0;
                 // The current and max HP fields are optional. Without them the amount passed on
-                // stays zero.
+                // stays zero. Overheal is the part of the tick beyond the missing HP, by the same
+                // rule as an action line's heal.
                 if (data.Length > 8)
                 {
                     int.TryParse(data[7], NumberStyles.Any, CultureInfo.InvariantCulture, out int currentHP);
                     int.TryParse(data[8], NumberStyles.Any, CultureInfo.InvariantCulture, out int maxHP);
-                    if (currentHP < maxHP)
+                    if (currentHP > 0 && maxHP >= currentHP && healing > maxHP - currentHP)
                     {
-                        overhealAmount = maxHP - currentHP;
+                        overhealAmount = healing - (maxHP - currentHP);
                     }
                 }
                 entry.Logline = "HoT Tick on " + (target == null ? data[2] : StringHelper.ToProperCase(target.name)) + " for " + healing.ToString(CultureInfo.InvariantCulture) + " damage.";
@@ -932,11 +934,10 @@ namespace FFXIV_ACT_Plugin.Parse
             }
 
             buffEntry.TargetID = Convert.ToUInt32(data[7], 16);
-            // When the target ID is zero, a self-only buff falls back to the actor ID, which has
-            // not been read from the line at this point.
+            // When the target ID is zero, a self-only buff falls back to the actor ID in field 5.
             if (buffEntry.TargetID == 0 && buffEntry.buff != null && buffEntry.buff.targettype == TargetType.Self)
             {
-                buffEntry.TargetID = buffEntry.ActorID;
+                buffEntry.TargetID = Convert.ToUInt32(data[5], 16);
             }
 
             if (buffEntry.TargetID > 0)

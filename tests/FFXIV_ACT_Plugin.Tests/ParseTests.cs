@@ -226,6 +226,65 @@ namespace FFXIV_ACT_Plugin.Tests
             }
         }
 
+        [Fact]
+        public void DoTTickOfAHighPotencyEstimateKeepsTheEstimate()
+        {
+            using (var p = new Parser())
+            {
+                p.Read(Setup);
+                p.Read(Act(1, A, "45CD", D, "00000003", "C3500000"), Act(2, A, "45C8", D, "0000000E", "00B30000"), L(12, 2, "B3", "Bio", "30.00", A, "Aria Lune", D, "Striking Dummy", "0"));
+                p.Read(L(10, 3, D, "Striking Dummy", "DoT", "0", "2BC", "1", "2"), L(1, 3.5, "84", "New Gridania"));
+
+                // Bio's potency 20 times the potency per point of the Ruin hit: the base keeps to
+                // the estimate, within the step of the logged low byte.
+                CombatAction tick = p.Actions.Single(a => a.SwingType == (int)SwingType.DoT);
+                double estimate = 20 * (double)tick.Tags["potency"];
+                Assert.InRange(estimate, 0x1001, 0xFFFF);
+                Assert.InRange((uint)tick.Tags["dotbase"], estimate - 128, estimate + 128);
+            }
+        }
+
+        [Fact]
+        public void ClearedLiveStateIsStillCleaned()
+        {
+            using (var p = new Parser())
+            {
+                var mediator = p.Services.GetRequiredService<ParseMediator>();
+                foreach (string line in Setup)
+                {
+                    mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
+                }
+                mediator.OnClear(null, EventArgs.Empty);
+                foreach (string line in new[] { L(10, 3, D, "Striking Dummy", "DoT", "0", "1F4", "1", "2"), L(1, 9, "84", "New Gridania") })
+                {
+                    mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
+                }
+
+                // The waiting tick expires at the next clean and is reported with no source.
+                Assert.Equal(500L, p.Actions.Single(a => a.SwingType == (int)SwingType.DoT).Damage);
+            }
+        }
+
+        [Fact]
+        public void PartnerStatusIsLinkedToItsSourcesActionOrAddedWithoutOne()
+        {
+            using (var p = new Parser())
+            {
+                foreach (string line in Setup)
+                {
+                    p.Parse(line);
+                }
+                p.Parse(Act(1, P, "3E7C", P, "0000000F", "071D0000"));
+                p.Parse(L(12, 1, "839", "Standard Finish", "60.00", "10000099", "Nobody", A, "Aria Lune", "0"));
+                Assert.Null(p.State.Combatants[0x10000002].StatusEffects.Single(x => x.StatusId == 0x839).ActionEffect);
+
+                // The caster's own status comes with an action aimed at another target.
+                p.Parse(Act(2, B, "3E7C", D, "0000000F", "071D0000"));
+                p.Parse(L(12, 2, "839", "Standard Finish", "60.00", B, "Bran Oak", S, "Sten Far", "0"));
+                Assert.Equal(0x10000003u, p.State.Combatants[0x10000009].StatusEffects.Single().ActionEffect.SourceId);
+            }
+        }
+
         [Theory]
         [InlineData(ParseFilterMode.All, "Bran Oak,Sten Far,YOU")]
         [InlineData(ParseFilterMode.PartyOnly, "YOU")]

@@ -56,8 +56,8 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
             // used instead.
             if (sourceState.Tracking.DirectHitRateSwings > 10)
             {
-                // The buffed share is taken off again here only when it is below 1.
-                damageEntry.SourceDirectHitRate = sourceState.Tracking.DirectHitRate - (damageEntry.DirectHitBuffs >= 1 ? 0.00 : damageEntry.DirectHitBuffs);
+                // The buffed share is added back to the base rate only when it is below 1.
+                damageEntry.SourceDirectHitRate = sourceState.Tracking.DirectHitRate + (damageEntry.DirectHitBuffs >= 1 ? 0.00 : damageEntry.DirectHitBuffs);
             }
             else
             {

@@ -17,12 +17,11 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
 		public void Parse( EnvironmentState state, DateTime timestamp, string[] data )
 		{
-			// Fields 7, 9 and 12 are also read, so a line with 7 to 12 fields passes this check
-			// and then fails on indexing.
-			if( data.Length < 7 )
+			// Fields up to 12 are read, so fewer than 13 segments is a format error.
+			if( data.Length < 13 )
 				throw new LineFormatException( "Line too short." ) {
 					LineData = data,
-					ExpectedSegmentCount = 7
+					ExpectedSegmentCount = 13
 				};
 
 			if( !uint.TryParse( data[ 2 ], NumberStyles.AllowHexSpecifier, null, out var combId ) )

@@ -90,9 +90,9 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
         {
             ActionEffect foundActionEffect = null;
 
-            // For this status the match is made against the source's own id, and source must then
-            // be non-null or this line throws.
-            if (statusId == FFXIV_ACT_Plugin.Resource.StatusId.StandardFinishPartner)
+            // For this status the match is made against the source's own id when the source is
+            // known.
+            if (statusId == FFXIV_ACT_Plugin.Resource.StatusId.StandardFinishPartner && source != null)
             {
                 targetId = source.Id;
             }
@@ -100,13 +100,14 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             uint[] overrideStatusId = GetOverrideStatusIds(statusId);
 
             // Statuses with override ids are searched across every combatant, matching the related
-            // status that the action actually applied, rather than only the source's actions.
+            // status that the action actually applied, rather than only the source's actions; a
+            // related status on the caster must come from this status's source.
             if (overrideStatusId != null)
             {
                 foundActionEffect = state.Combatants
                     .SelectMany(x => x.Value.ActionEffects)
                     .Where(x => x.Effects.Any(y => overrideStatusId.Contains((uint)y.Value)
-                        && ((y.EntryType == EffectEntryType.ApplyStatusEffectSource && x.TargetId == source.Id)
+                        && ((y.EntryType == EffectEntryType.ApplyStatusEffectSource && x.SourceId == source?.Id)
                         || (y.EntryType == EffectEntryType.ApplyStatusEffectTarget && x.TargetId == targetId))))
                     .OrderByDescending(x => x.Timestamp)
                     .FirstOrDefault();
@@ -215,11 +216,10 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
             if (status.ActionEffect != null)
             {
-                // Only the first override id is used to pick the effect entry. For example, the
-                // ground status takes its bytes from the first self status and never from the
-                // no-regen one.
+                // Any override id that matched the action picks the effect entry. For example, the
+                // ground status takes its bytes from the self status or from the no-regen one.
                 uint[] overrideStatusId = GetOverrideStatusIds(statusId) ?? new uint[] { statusId };
-                var eventEntry = status.ActionEffect.Effects.Where(y => y.EntryType == EffectEntryType.ApplyStatusEffectSource || y.EntryType == EffectEntryType.ApplyStatusEffectTarget).FirstOrDefault(y => y.Value == overrideStatusId.First());
+                var eventEntry = status.ActionEffect.Effects.Where(y => y.EntryType == EffectEntryType.ApplyStatusEffectSource || y.EntryType == EffectEntryType.ApplyStatusEffectTarget).FirstOrDefault(y => overrideStatusId.Contains((uint)y.Value));
                 if (eventEntry != null)
                 {
                     // The byte order is reversed on purpose: EffectByte0 comes from Param2 and

@@ -15,11 +15,10 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
         public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
         {
-            // Only 7 segments are checked, but data[7] and data[8] are read too, so a shorter line
-            // throws IndexOutOfRangeException.
-            if (data.Length < 7)
+            // Fields up to data[8] are read, so fewer than 9 segments is a format error.
+            if (data.Length < 9)
             {
-                throw new LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 7 };
+                throw new LineFormatException("Line too short.") { LineData = data, ExpectedSegmentCount = 9 };
             }
 
             if (!uint.TryParse(data[2], System.Globalization.NumberStyles.AllowHexSpecifier, null, out uint targetId))
