@@ -250,15 +250,16 @@ namespace FFXIV_ACT_Plugin.Tests
             using (var p = new Parser())
             {
                 var mediator = p.Services.GetRequiredService<ParseMediator>();
-                foreach (string line in Setup)
+                void ReadLive(params string[] lines)
                 {
-                    mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
+                    foreach (string line in lines)
+                    {
+                        mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
+                    }
                 }
+                ReadLive(Setup);
                 mediator.OnClear(null, EventArgs.Empty);
-                foreach (string line in new[] { L(10, 3, D, "Striking Dummy", "DoT", "0", "1F4", "1", "2"), L(1, 9, "84", "New Gridania") })
-                {
-                    mediator.BeforeLogLineRead(false, mediator.ParseLogDateTime(line), line);
-                }
+                ReadLive(L(10, 3, D, "Striking Dummy", "DoT", "0", "1F4", "1", "2"), L(1, 9, "84", "New Gridania"));
 
                 // The waiting tick expires at the next clean and is reported with no source.
                 Assert.Equal(500L, p.Actions.Single(a => a.SwingType == (int)SwingType.DoT).Damage);
