@@ -30,7 +30,7 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<ILogOutput>(s => s.GetRequiredService<LogOutput>());
             services.AddSingleton<ACTLogTraceListener>();
 
-            // Parse (006): the mediator, its strategies under their concrete types (the factory and
+            // Parse: the mediator, its strategies under their concrete types (the factory and
             // the effect-entry mediator resolve them from the service provider), and their helpers.
             services.AddSingleton<IActWrapper, ActWrapper>();
             services.AddSingleton<IBenchmarkRepository, BenchmarkRepository>();
@@ -64,7 +64,7 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<DamageShieldSimulator>();
             services.AddTransient<CombatantState>();
 
-            // Network (003): every packet handler as an IPacketHandler (the scanner takes them all),
+            // Network: every packet handler as an IPacketHandler (the scanner takes them all),
             // the scanner, the buff and marker managers, and what the handlers write through.
             services.AddSingleton<Memory.DataSubscription>();
             services.AddSingleton<Common.IDataSubscription>(s => s.GetRequiredService<Memory.DataSubscription>());
@@ -82,15 +82,14 @@ namespace FFXIV_ACT_Plugin
             {
                 services.AddSingleton(typeof(Network.PacketHandlers.IPacketHandler), handlerType);
             }
-            // End of network (003).
 
-            // Memory (004): the reader of the game client's memory and the scans that run on it.
+            // Memory: the reader of the game client's memory and the scans that run on it.
             services.AddSingleton<Memory.ReadMemory>();
             services.AddSingleton<Memory.ScanCombatants>();
             services.AddSingleton<Memory.ScanLogBuffer>();
             services.AddSingleton<Memory.MemoryReader.IReadAntiVirus, Memory.MemoryReader.ReadAntiVirus>();
 
-            // Resources (002): each list is one singleton under its class and its interfaces, and
+            // Resources: each list is one singleton under its class and its interfaces, and
             // is created before returning so it loads on the first ParseSettings push.
             services.AddSingleton<Resource.Abilities>();
             services.AddSingleton<Resource.IAbilityResource>(s => s.GetRequiredService<Resource.Abilities>());
@@ -110,7 +109,6 @@ namespace FFXIV_ACT_Plugin
             services.AddSingleton<Resource.INameResource>(s => s.GetRequiredService<Resource.NameList>());
             services.AddSingleton<Resource.ResourceData>();
             services.AddSingleton<Resource.IResourceData>(s => s.GetRequiredService<Resource.ResourceData>());
-            // End of resources (002).
 
             var provider = services.BuildServiceProvider();
             provider.GetRequiredService<Resource.IResourceData>();

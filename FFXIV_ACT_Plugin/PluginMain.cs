@@ -60,7 +60,7 @@ namespace FFXIV_ACT_Plugin
             ActGlobals.oFormActMain.LogFileChanged += OnLogFileChanged;
             ActGlobals.oFormActMain.LogFilePath = _services.GetRequiredService<LogOutput>().GetLogFileName(DateTime.Now);
 
-            // Network (003) and memory (004): the capture monitor reads the game messages added to
+            // Network and memory: the capture monitor reads the game messages added to
             // a file, the memory subsystems the game client's memory image, both in the host's
             // folder on this machine. Each subscribes to the settings before they are pushed.
             DataSubscription = _services.GetRequiredService<Common.IDataSubscription>();
