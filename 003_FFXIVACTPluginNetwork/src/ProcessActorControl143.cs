@@ -42,7 +42,7 @@ namespace FFXIV_ACT_Plugin.Network
             {
                 // Limit break takes the low byte of param1 and the low 16 bits of param2, e.g.
                 // param2 0x00012710 gives 10000.
-                string s = _logFormat.FormatNetworkLimitBreakfMessage((byte)(packetMessage.param1 & 0xFF), (uint)(packetMessage.param2 & 0xFFFF));
+                string s = _logFormat.FormatNetworkLimitBreakMessage((byte)(packetMessage.param1 & 0xFF), (uint)(packetMessage.param2 & 0xFFFF));
                 _logOutput.WriteLine(LogMessageType.NetworkLimitBreak, packetDate, s);
                 _dataEvent.OnParsedLogLine(LogMessageType.NetworkLimitBreak, s);
             }

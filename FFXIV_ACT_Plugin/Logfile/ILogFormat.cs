@@ -46,7 +46,7 @@ namespace FFXIV_ACT_Plugin.Logfile
 
         string FormatNetworkTetherMessage(uint actorId, string actorName, uint otherId, string otherName, uint unknown1, uint param1, uint param2, uint param3, uint param4, uint unknown2);
 
-        string FormatNetworkLimitBreakfMessage(byte bars, ushort amount);
+        string FormatNetworkLimitBreakMessage(byte bars, ushort amount);
 
         /// <summary>
         /// Each value in hex, in the given order.

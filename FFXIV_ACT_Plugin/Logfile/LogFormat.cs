@@ -55,7 +55,7 @@ namespace FFXIV_ACT_Plugin.Logfile
             return Join(Id(actorId), actorName, Id(otherId), otherName, Hex(unknown1), Hex(param1), Hex(param2), Hex(param3), Hex(param4), Hex(unknown2));
         }
 
-        public string FormatNetworkLimitBreakfMessage(byte bars, ushort amount)
+        public string FormatNetworkLimitBreakMessage(byte bars, ushort amount)
         {
             return Join(amount.ToString("X4"), bars.ToString(CultureInfo.InvariantCulture));
         }

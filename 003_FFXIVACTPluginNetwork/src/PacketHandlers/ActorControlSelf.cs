@@ -49,7 +49,7 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                 {
                     // The limit break line keeps only the low byte of param1 and the low 16 bits
                     // of param2.
-                    string line = _logFormat.FormatNetworkLimitBreakfMessage((byte)(packet.param1 & 0xFF), (ushort)(packet.param2 & 0xFFFF));
+                    string line = _logFormat.FormatNetworkLimitBreakMessage((byte)(packet.param1 & 0xFF), (ushort)(packet.param2 & 0xFFFF));
                     _logOutput.WriteLine(LogMessageType.NetworkLimitBreak, packetDate, line);
                     _dataEvent.OnParsedLogLine(LogMessageType.NetworkLimitBreak, line);
                 }
