@@ -6,27 +6,27 @@ namespace FFXIV_ACT_Plugin
     public class ThreadHelper {
         private Thread _Thread;
 
-        //These lock access to _Thread and _Factory.
+        //These lock access to _Thread and _Subsystem.
         private object _ThreadLock = new object();
 
-        private SubsystemBase _Factory;
+        private SubsystemBase _Subsystem;
 
-        public void Initialize(SubsystemBase factory, object parameter)
+        public void Initialize(SubsystemBase subsystem, object parameter)
         {
             lock (_ThreadLock) {
-                // A second call throws until Uninitialize clears _Factory; a null factory is not
+                // A second call throws until Uninitialize clears _Subsystem; a null subsystem is not
                 // rejected here.
-                if (_Factory != null) {
+                if (_Subsystem != null) {
                     throw new ApplicationException("Already Initialized.");
                 }
-                _Factory = factory;
+                _Subsystem = subsystem;
                 // A null parameter selects Run; anything else selects ParameterizedRun.
                 if (parameter == null) {
-                    _Thread = new Thread(new ThreadStart(_Factory.Run));
+                    _Thread = new Thread(new ThreadStart(_Subsystem.Run));
                     _Thread.IsBackground = true;
                     _Thread.Start();
                 } else {
-                    _Thread = new Thread(new ParameterizedThreadStart(_Factory.ParameterizedRun));
+                    _Thread = new Thread(new ParameterizedThreadStart(_Subsystem.ParameterizedRun));
                     _Thread.IsBackground = true;
                     _Thread.Start(parameter);
                 }
@@ -37,7 +37,7 @@ namespace FFXIV_ACT_Plugin
         {
             lock (_ThreadLock) {
                 if (_Thread != null) {
-                    _Factory.Abort = true;
+                    _Subsystem.Abort = true;
                     int count = 0;
                     while (_Thread.IsAlive) {
                         count++;
@@ -53,8 +53,8 @@ namespace FFXIV_ACT_Plugin
                     _Thread = null;
                     // Clears the stop flag so the same SubsystemBase can be started again by a
                     // later Initialize.
-                    _Factory.Abort = false;
-                    _Factory = null;
+                    _Subsystem.Abort = false;
+                    _Subsystem = null;
                 }
             }
         }
