@@ -8,7 +8,7 @@ namespace FFXIV_ACT_Plugin
     {
         private LogOutput _logOutput;
 
-        public ACTLogTraceListener(LogOutput LogOutput) => _logOutput = LogOutput;
+        public ACTLogTraceListener(LogOutput logOutput) => _logOutput = logOutput;
 
         /// <summary>
         /// Write is left empty, so text sent without a line ending never reaches the log; only
