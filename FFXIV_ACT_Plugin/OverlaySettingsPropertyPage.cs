@@ -273,12 +273,12 @@ namespace FFXIV_ACT_Plugin
                 if (cols.Length == 3)
                 {
                     Color col = (Color)colorConverter.ConvertFromString(cols[2]);
-                    int i;
+                    int start;
                     // A start or end that is not a number becomes 0.
-                    int.TryParse(cols[0], out i);
-                    int e;
-                    int.TryParse(cols[1], out e);
-                    list.Add(new OverlayColorConfig() { StartHP = i, EndHP = e, Color = col });
+                    int.TryParse(cols[0], out start);
+                    int end;
+                    int.TryParse(cols[1], out end);
+                    list.Add(new OverlayColorConfig() { StartHP = start, EndHP = end, Color = col });
                 }
             }
             // On first run InitializeDefaults has already added this key, so it is replaced rather
@@ -300,11 +300,11 @@ namespace FFXIV_ACT_Plugin
                 if (cols.Length == 3)
                 {
                     Color col = (Color)colorConverter.ConvertFromString(cols[2]);
-                    int i;
-                    int.TryParse(cols[0], out i);
-                    int e;
-                    int.TryParse(cols[1], out e);
-                    list.Add(new OverlayColorConfig() { StartHP = i, EndHP = e, Color = col });
+                    int start;
+                    int.TryParse(cols[0], out start);
+                    int end;
+                    int.TryParse(cols[1], out end);
+                    list.Add(new OverlayColorConfig() { StartHP = start, EndHP = end, Color = col });
                 }
             }
             if (m_ColorConfig.ContainsKey(OverlayType.FocusTarget))
@@ -324,11 +324,11 @@ namespace FFXIV_ACT_Plugin
                 if (cols.Length == 3)
                 {
                     Color col = (Color)colorConverter.ConvertFromString(cols[2]);
-                    int i;
-                    int.TryParse(cols[0], out i);
-                    int e;
-                    int.TryParse(cols[1], out e);
-                    list.Add(new OverlayColorConfig() { StartHP = i, EndHP = e, Color = col });
+                    int start;
+                    int.TryParse(cols[0], out start);
+                    int end;
+                    int.TryParse(cols[1], out end);
+                    list.Add(new OverlayColorConfig() { StartHP = start, EndHP = end, Color = col });
                 }
             }
             if (m_ColorConfig.ContainsKey(OverlayType.HoverTarget))
@@ -348,11 +348,11 @@ namespace FFXIV_ACT_Plugin
                 if (cols.Length == 3)
                 {
                     Color col = (Color)colorConverter.ConvertFromString(cols[2]);
-                    int i;
-                    int.TryParse(cols[0], out i);
-                    int e;
-                    int.TryParse(cols[1], out e);
-                    list.Add(new OverlayColorConfig() { StartHP = i, EndHP = e, Color = col });
+                    int start;
+                    int.TryParse(cols[0], out start);
+                    int end;
+                    int.TryParse(cols[1], out end);
+                    list.Add(new OverlayColorConfig() { StartHP = start, EndHP = end, Color = col });
                 }
             }
             if (m_ColorConfig.ContainsKey(OverlayType.TargetOfTarget))
@@ -468,7 +468,7 @@ namespace FFXIV_ACT_Plugin
                 };
                 settings.configs.Add(OverlayType.Target, target);
 
-                OverlayProperties ftarget = new OverlayProperties()
+                OverlayProperties focusTarget = new OverlayProperties()
                 {
                     OverlayType = OverlayType.FocusTarget,
                     Colors = m_ColorConfig[OverlayType.FocusTarget],
@@ -484,9 +484,9 @@ namespace FFXIV_ACT_Plugin
                     Opacity = Convert.ToInt32(nudFocusTargetOpacity.Value),
                     SolidBackground = chkFocusTargetSolidBackground.Checked,
                 };
-                settings.configs.Add(OverlayType.FocusTarget, ftarget);
+                settings.configs.Add(OverlayType.FocusTarget, focusTarget);
 
-                OverlayProperties htarget = new OverlayProperties()
+                OverlayProperties hoverTarget = new OverlayProperties()
                 {
                     OverlayType = OverlayType.HoverTarget,
                     Colors = m_ColorConfig[OverlayType.HoverTarget],
@@ -502,9 +502,9 @@ namespace FFXIV_ACT_Plugin
                     Opacity = Convert.ToInt32(nudHoverTargetOpacity.Value),
                     SolidBackground = chkHoverTargetSolidBackground.Checked,
                 };
-                settings.configs.Add(OverlayType.HoverTarget, htarget);
+                settings.configs.Add(OverlayType.HoverTarget, hoverTarget);
 
-                OverlayProperties tftarget = new OverlayProperties()
+                OverlayProperties targetOfTarget = new OverlayProperties()
                 {
                     OverlayType = OverlayType.TargetOfTarget,
                     Colors = m_ColorConfig[OverlayType.TargetOfTarget],
@@ -520,7 +520,7 @@ namespace FFXIV_ACT_Plugin
                     Opacity = Convert.ToInt32(nudTargetOfTargetOpacity.Value),
                     SolidBackground = chkTargetOfTargetSolidBackground.Checked,
                 };
-                settings.configs.Add(OverlayType.TargetOfTarget, tftarget);
+                settings.configs.Add(OverlayType.TargetOfTarget, targetOfTarget);
 
                 return settings;
             }
@@ -977,9 +977,7 @@ namespace FFXIV_ACT_Plugin
         /// </summary>
         public void OnACTShowOverlayCheckChanged(object sender, EventArgs args)
         {
-            var chkbox = sender as CheckBox;
-            bool value = chkbox.Checked;
-            chkEnableOverlay.Checked = value;
+            chkEnableOverlay.Checked = (sender as CheckBox).Checked;
         }
 
         /// <summary>
