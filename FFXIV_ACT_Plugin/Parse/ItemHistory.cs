@@ -29,12 +29,9 @@ namespace FFXIV_ACT_Plugin.Parse
         public LogEntry GetItemUsageEntry(uint ActorID, uint TargetID, int BuffID)
         {
             // Entries whose skill is null are skipped; returns null when nothing matches.
-            LogEntry retVal = m_ItemEntry.Where(x => x.ActorID == ActorID && x.TargetID == TargetID && x.skill != null && x.skill.buffs.Any(y => y.id == BuffID))
-                                         .OrderByDescending(x => x.Timestamp)
-                                         .FirstOrDefault();
-    
-
-            return retVal;
+            return m_ItemEntry.Where(x => x.ActorID == ActorID && x.TargetID == TargetID && x.skill != null && x.skill.buffs.Any(y => y.id == BuffID))
+                              .OrderByDescending(x => x.Timestamp)
+                              .FirstOrDefault();
         }
 
     }
