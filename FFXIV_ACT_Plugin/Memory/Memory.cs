@@ -9,7 +9,7 @@ namespace FFXIV_ACT_Plugin.Memory
     {
         bool _Initialized;
         internal MemoryScanSettings _config;
-        FFXIV_ACT_Plugin _plugin;
+        PluginMain _plugin;
         public static DateTime Date1970;
         public static int MaxDate;
 
@@ -23,7 +23,7 @@ namespace FFXIV_ACT_Plugin.Memory
             MaxDate = Convert.ToInt32((DateTime.Today.AddYears(10) - Date1970).TotalSeconds);
         }
 
-        internal void Initialize(FFXIV_ACT_Plugin plugin, MemoryScanSettings config)
+        internal void Initialize(PluginMain plugin, MemoryScanSettings config)
         {
             // Re-initializing stops the running subsystems first, so they are not left running
             // beside the new ones.
