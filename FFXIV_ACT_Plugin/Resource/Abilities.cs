@@ -135,9 +135,8 @@ namespace FFXIV_ACT_Plugin.Resource
         /// </summary>
         private void OnParseSettingsChanged(object sender, ParseSettings settings)
         {
-            var id = settings.LanguageID;
             //turns out there already a built in "Today" variable
-            Initialize(id, DateTime.Today);
+            Initialize(settings.LanguageID, DateTime.Today);
         }
         // Initialize the resource data
         public void Initialize(int LanguageID, DateTime startDate)
@@ -293,7 +292,7 @@ namespace FFXIV_ACT_Plugin.Resource
         /// </summary>
         private SortedDictionary<string, Ability> GetAbilityListFromXml(IEnumerable<XElement> lstElements)
         {
-            return new SortedDictionary<string, Ability>((from x in lstElements.Cast<XElement>()
+            return new SortedDictionary<string, Ability>((from x in lstElements
                                                           select new Ability()
                                                           {
                                                               // Ids are parsed as hexadecimal. For example, an id
@@ -611,7 +610,7 @@ namespace FFXIV_ACT_Plugin.Resource
             return (from x in _Abilities where x.Value.buffs.Any(y => y.targettype == TargetType.Self && y.name == name) select x.Value).FirstOrDefault();
         }
 
-        public Ability GetAbilityByBuffName2(string name)
+        public Ability GetAbilityByBuffName(string name)
         {
             if (_Abilities == null)
                 return null;
@@ -624,14 +623,14 @@ namespace FFXIV_ACT_Plugin.Resource
             // This compares against englishname exactly, so callers must pass a lowercased name.
             // It reads _SkillAbilities with no null check, which means calling it before
             // Initialize throws.
-            var abilities2 = (from x in _SkillAbilities where x.Value.englishname == englishName select x.Value).FirstOrDefault();
+            var ability = (from x in _SkillAbilities where x.Value.englishname == englishName select x.Value).FirstOrDefault();
             // A name that ends in " (*)" falls back to the base name. For example, "foo (*)"
             // matches "foo". SingleOrDefault throws if two skills share that base name.
-            if (abilities2 == null && englishName.EndsWith(" (*)"))
+            if (ability == null && englishName.EndsWith(" (*)"))
             {
-                abilities2 = (from x in _SkillAbilities where x.Value.englishname == englishName.Substring(0, englishName.IndexOf(" (*)")) select x.Value).SingleOrDefault();
+                ability = (from x in _SkillAbilities where x.Value.englishname == englishName.Substring(0, englishName.IndexOf(" (*)")) select x.Value).SingleOrDefault();
             }
-            return abilities2;
+            return ability;
         }
 
         public bool IsBuffFromAbility(UInt32 BuffID)

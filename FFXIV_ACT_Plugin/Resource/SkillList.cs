@@ -117,11 +117,11 @@ namespace FFXIV_ACT_Plugin.Resource
             }
             else if ((SkillID & 0x2000000) > 0) // Item
             {
-                return "item_" + Convert.ToString((long)(SkillID - 0x2000000), 16);
+                return "item_" + Convert.ToString(SkillID - 0x2000000, 16);
             }
             else if ((SkillID & 0xd000000) > 0) // Minion/Mount
             {
-                return "mount_" + Convert.ToString((long)(SkillID - 0xd000000), 16);
+                return "mount_" + Convert.ToString(SkillID - 0xd000000, 16);
             }
 
             string skillname;
@@ -136,7 +136,7 @@ namespace FFXIV_ACT_Plugin.Resource
             }
             else
             {
-                return "unknown_" + Convert.ToString((long)SkillID, 16);
+                return "unknown_" + Convert.ToString(SkillID, 16);
             }
 
         }

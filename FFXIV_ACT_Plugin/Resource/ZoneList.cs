@@ -36,7 +36,7 @@ namespace FFXIV_ACT_Plugin.Resource
         {
             Stream stream = null;
             StreamReader sr = null;
-            string[] temp;
+            string[] zoneLines;
 
             try
             {
@@ -49,7 +49,7 @@ namespace FFXIV_ACT_Plugin.Resource
 
 
                 sr = new StreamReader(stream);
-                temp = sr.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                zoneLines = sr.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 // Streams are closed by hand here. If an exception is thrown before this point,
                 // they stay open until collected.
                 sr.Close();
@@ -62,7 +62,7 @@ namespace FFXIV_ACT_Plugin.Resource
                     stream = typeof(ZoneList).Module.Assembly.GetManifestResourceStream("FFXIV_ACT_Plugin.Resource.TerritoryList_EN.txt");
                 sr = new StreamReader(stream);
 
-                string[] temp2 = sr.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                string[] territoryLines = sr.ReadToEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                 sr.Close();
                 stream.Close();
 
@@ -72,7 +72,7 @@ namespace FFXIV_ACT_Plugin.Resource
                 // a duplicate ID throws, and the catch then leaves _Zones as it was before,
                 // possibly null.
                 _Zones = new SortedDictionary<uint, Zone>((
-                from x in (temp.Select(x => x.Split(new char[] { '|' })))
+                from x in (zoneLines.Select(x => x.Split(new char[] { '|' })))
                 select x).ToDictionary(
                     x => UInt32.Parse(x[0]),
                     x => new Zone()
@@ -85,7 +85,7 @@ namespace FFXIV_ACT_Plugin.Resource
 
 
                 //append the zones that aren't already in Zones to Zones.
-                foreach (var item in (from x in new SortedDictionary<uint, Zone>(((from x in temp2.Select(x => x.Split(new char[] { '|' }))
+                foreach (var item in (from x in new SortedDictionary<uint, Zone>(((from x in territoryLines.Select(x => x.Split(new char[] { '|' }))
                                                                                    select x).ToDictionary(
                                                                                        x => UInt32.Parse(x[0]),
                                                                                        x => new Zone()
@@ -146,13 +146,13 @@ namespace FFXIV_ACT_Plugin.Resource
         {
             if (_Zones == null)
             {
-                return "Unknown Zone (" + Convert.ToString((long)ZoneId, 16) + ")";
+                return "Unknown Zone (" + Convert.ToString(ZoneId, 16) + ")";
             }
             else if (!_Zones.ContainsKey(ZoneId) || string.IsNullOrWhiteSpace(_Zones[ZoneId].name))
             {
 
-                System.Diagnostics.Trace.WriteLine("UNKNOWN ZONE ID [" + Convert.ToString((long)ZoneId, 16) + "]", "FFXIV_ACT_Plugin");
-                return "Unknown Zone (" + Convert.ToString((long)ZoneId, 16) + ")";
+                System.Diagnostics.Trace.WriteLine("UNKNOWN ZONE ID [" + Convert.ToString(ZoneId, 16) + "]", "FFXIV_ACT_Plugin");
+                return "Unknown Zone (" + Convert.ToString(ZoneId, 16) + ")";
             }
             else
             {
