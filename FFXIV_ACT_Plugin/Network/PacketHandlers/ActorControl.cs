@@ -95,7 +95,7 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                 {
                     // The header's Unknown4 field and the padding field are passed into the icon
                     // line as data, so they must be read at these offsets.
-                    string logLine = _logFormat.FormatNetworkTargetIconMessage(actorId, actor?.Name, packet.MessageHeader.Unknown4, (uint)packet.padding, packet.param1, packet.param2, packet.param3, packet.param4);
+                    string logLine = _logFormat.FormatNetworkTargetIconMessage(actorId, actor?.Name, packet.MessageHeader.Unknown4, packet.padding, packet.param1, packet.param2, packet.param3, packet.param4);
                     _logOutput.WriteLine(LogMessageType.NetworkTargetIcon, packetDate, logLine);
                     _dataEvent.OnParsedLogLine(LogMessageType.NetworkTargetIcon, logLine);
                 }
@@ -129,7 +129,7 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                     // branches, so an unknown id simply gives a null name.
                     Combatant other = _combatantManager.GetCombatantById(otherId);
 
-                    string logLine = _logFormat.FormatNetworkTetherMessage(actorId, actor?.Name, otherId, other?.Name, (uint)packet.padding, packet.param1, packet.param2, packet.param3, packet.param4, packet.padding1);
+                    string logLine = _logFormat.FormatNetworkTetherMessage(actorId, actor?.Name, otherId, other?.Name, packet.padding, packet.param1, packet.param2, packet.param3, packet.param4, packet.padding1);
                     _logOutput.WriteLine(LogMessageType.NetworkTethers, packetDate, logLine);
                     _dataEvent.OnParsedLogLine(LogMessageType.NetworkTethers, logLine);
                 }
