@@ -120,9 +120,9 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                         else
                         {
                             // Negative durations are stored as positive values.
-                            float durationff = Math.Abs(pEffectResultEntry[i].duration);
+                            float duration = Math.Abs(pEffectResultEntry[i].duration);
 
-                            _buffManager.AddUpdateBuffForTarget(sourceActorId, actorId, buffId, buffExtra, durationff, packetDate, (byte)(sequence), false);
+                            _buffManager.AddUpdateBuffForTarget(sourceActorId, actorId, buffId, buffExtra, duration, packetDate, (byte)(sequence), false);
                         }
                     }
                 }
