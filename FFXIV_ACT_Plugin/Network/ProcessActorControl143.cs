@@ -29,9 +29,9 @@ namespace FFXIV_ACT_Plugin.Network
      
             if (packetMessage.category == Server_ActorControlCategory.Unknown109)
             {
-                // Logs only when the low 16 bits and the top byte of param2 are both nonzero;
-                // 4278190080 is 0xFF000000, so 0x01000001 is logged and 0x00000001 is not.
-                if (((uint)(packetMessage.param2 & 0xFFFF) != 0) && (uint)(packetMessage.param2 & 4278190080) != 0)
+                // Logs only when the low 16 bits and the top byte of param2 are both nonzero, so
+                // 0x01000001 is logged and 0x00000001 is not.
+                if (((uint)(packetMessage.param2 & 0xFFFF) != 0) && (uint)(packetMessage.param2 & 0xFF000000) != 0)
                 {
                     string s = _logFormat.FormatUIntArray(packetMessage.param1, packetMessage.param2, packetMessage.param3, packetMessage.param4, packetMessage.param5, packetMessage.param6);
                     _logOutput.WriteLine(LogMessageType.NetworkUnknown2, packetDate, s);
