@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Writes sample.memory: a memory image of the game client, in the format of the client stand-in
 (stubs/GameClient/ClientProcess.cs), with the records in the layouts of
-004_FFXIVACTPluginMemory/src/Models (Global/* for a 64-bit client, *32 for a 32-bit one).
+FFXIV_ACT_Plugin/Memory/Models (Global/* for a 64-bit client, *32 for a 32-bit one).
 Edit ZONE, COMBATANTS, PARTY and CHAT below to make an image by hand;
 run: python3 make_memory.py [--32] [out-file]"""
 import os, struct, sys

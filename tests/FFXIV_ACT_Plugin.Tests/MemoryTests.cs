@@ -25,7 +25,7 @@ namespace FFXIV_ACT_Plugin.Tests
 
         /// <summary>
         /// The game client's memory as the client stand-in reads it: the header, then the memory from
-        /// Base on, with the records in the 004 layouts of the client's bitness.
+        /// Base on, with the records in the Memory/Models layouts of the client's bitness.
         /// </summary>
         private sealed class Client
         {
