@@ -168,16 +168,16 @@ namespace FFXIV_ACT_Plugin.Memory
             if (ModeOf(process) == FFXIVClientMode.FFXIV_64)
             {
                 LogHeaderStruct64 h = Read<LogHeaderStruct64>(process, process.ChatLog);
-                header.LengthArrayStart = h.LenthArrayFirst;
-                header.LengthArrayEnd = h.LenthArrayLast;
+                header.LengthArrayStart = h.LengthArrayFirst;
+                header.LengthArrayEnd = h.LengthArrayLast;
                 header.MessageArrayStart = h.MessageArrayFirst;
                 header.MessageArrayEnd = h.MessageArrayLast;
             }
             else
             {
                 LogHeaderStruct32 h = Read<LogHeaderStruct32>(process, process.ChatLog);
-                header.LengthArrayStart = new IntPtr(h.LenthArrayFirst);
-                header.LengthArrayEnd = new IntPtr(h.LenthArrayLast);
+                header.LengthArrayStart = new IntPtr(h.LengthArrayFirst);
+                header.LengthArrayEnd = new IntPtr(h.LengthArrayLast);
                 header.MessageArrayStart = new IntPtr(h.MessageArrayFirst);
                 header.MessageArrayEnd = new IntPtr(h.MessageArrayLast);
             }

@@ -101,7 +101,7 @@ namespace FFXIV_ACT_Plugin.Tests
                     for (int i = 0; i < Party.ids.Length; i++)
                         ((PartyEntryStruct64*)p.Entries)[i].ID = Party.ids[i];
                     PutRecord(party, (byte*)&p, sizeof(PartyStruct64));
-                    Put(log, Bytes(new LogHeaderStruct64 { LenthArrayFirst = (nint)lengths, LenthArrayLast = (nint)lengthsEnd, MessageArrayFirst = (nint)messages, MessageArrayLast = (nint)(messages + end) }));
+                    Put(log, Bytes(new LogHeaderStruct64 { LengthArrayFirst = (nint)lengths, LengthArrayLast = (nint)lengthsEnd, MessageArrayFirst = (nint)messages, MessageArrayLast = (nint)(messages + end) }));
                 }
                 else
                 {
@@ -109,7 +109,7 @@ namespace FFXIV_ACT_Plugin.Tests
                     for (int i = 0; i < Party.ids.Length; i++)
                         ((PartyEntryStruct32*)&p.Entries)[i].ID = Party.ids[i];
                     PutRecord(party, (byte*)&p, sizeof(PartyStruct32));
-                    Put(log, Bytes(new LogHeaderStruct32 { LenthArrayFirst = (uint)lengths, LenthArrayLast = (uint)lengthsEnd, MessageArrayFirst = (uint)messages, MessageArrayLast = (uint)(messages + end) }));
+                    Put(log, Bytes(new LogHeaderStruct32 { LengthArrayFirst = (uint)lengths, LengthArrayLast = (uint)lengthsEnd, MessageArrayFirst = (uint)messages, MessageArrayLast = (uint)(messages + end) }));
                 }
 
                 Directory.CreateDirectory(Path.GetDirectoryName(file));

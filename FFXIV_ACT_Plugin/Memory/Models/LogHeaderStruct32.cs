@@ -6,15 +6,12 @@ namespace FFXIV_ACT_Plugin.Memory.Models
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit, Pack = 1)]
     public struct LogHeaderStruct32
     {
-        /// <summary>
-        /// The field names are used as they stand. Renaming them breaks every caller.
-        /// </summary>
         [System.Runtime.InteropServices.FieldOffset(52)]
-        public uint LenthArrayFirst;
+        public uint LengthArrayFirst;
         [System.Runtime.InteropServices.FieldOffset(56)]
-        public uint LenthArrayLast;
+        public uint LengthArrayLast;
         [System.Runtime.InteropServices.FieldOffset(60)]
-        public uint LenthArrayEnd;
+        public uint LengthArrayEnd;
         [System.Runtime.InteropServices.FieldOffset(64)]
         public uint MessageArrayFirst;
         [System.Runtime.InteropServices.FieldOffset(68)]

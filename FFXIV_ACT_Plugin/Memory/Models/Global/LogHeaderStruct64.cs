@@ -9,13 +9,13 @@ namespace FFXIV_ACT_Plugin.Memory.Models.Global;
 public struct LogHeaderStruct64
 {
 	[FieldOffset(0x48)]
-	public nint LenthArrayFirst;
+	public nint LengthArrayFirst;
 
 	[FieldOffset(0x50)]
-	public nint LenthArrayLast;
+	public nint LengthArrayLast;
 
 	[FieldOffset(0x58)]
-	public nint LenthArrayEnd;
+	public nint LengthArrayEnd;
 
 	[FieldOffset(0x60)]
 	public nint MessageArrayFirst;
