@@ -4,8 +4,7 @@ namespace FFXIV_ACT_Plugin.Memory.Models
 {
     /// <summary>
     /// Explicit layout, so each field sits at its FieldOffset and declaration order does not
-    /// matter. Overlapping offsets would silently alias fields. Hex and decimal offsets are mixed:
-    /// 48 is 0x30, 128 is 0x80 and 446 is 0x1BE.
+    /// matter. Overlapping offsets would silently alias fields.
     /// </summary>
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit, Pack = 1)]
     public struct Combatant32Struct
@@ -13,13 +12,13 @@ namespace FFXIV_ACT_Plugin.Memory.Models
         /// <summary>
         /// Takes the 0x40-byte buffer, so 0x30 through 0x6F, ending before ID at 0x74.
         /// </summary>
-        [System.Runtime.InteropServices.FieldOffset(48)]
+        [System.Runtime.InteropServices.FieldOffset(0x30)]
         public NameBuffer Name;
 
         [System.Runtime.InteropServices.FieldOffset(0x74)]
         public uint ID;
 
-        [System.Runtime.InteropServices.FieldOffset(128)]
+        [System.Runtime.InteropServices.FieldOffset(0x80)]
         public uint BNpcID;
 
         [System.Runtime.InteropServices.FieldOffset(0x84)]
@@ -78,10 +77,7 @@ namespace FFXIV_ACT_Plugin.Memory.Models
         [System.Runtime.InteropServices.FieldOffset(0x1BC)]
         public ushort CurrentGP;
 
-        /// <summary>
-        /// 446 is 0x1BE, directly after CurrentGP at 0x1BC.
-        /// </summary>
-        [System.Runtime.InteropServices.FieldOffset(446)]
+        [System.Runtime.InteropServices.FieldOffset(0x1BE)]
         public ushort MaxGP;
 
         [System.Runtime.InteropServices.FieldOffset(0x1C0)]
