@@ -1,10 +1,9 @@
-using FFXIV_ACT_Plugin.Parse.EffectEntryStrategy;
 using FFXIV_ACT_Plugin.Resource;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy._1
+namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
 {
     /// <summary>
     /// Adds potency to Fester for each of the source's own matching statuses that is active on the
