@@ -15,7 +15,7 @@ namespace FFXIV_ACT_Plugin.Parse
 	{
 		private readonly IActionList _actionList;
 		private readonly IPotencyStatusApplication _statusApplication;
-		private readonly ISettingsMediator _settingsManager;
+		private readonly ISettingsMediator _settingsMediator;
 		private readonly CritDhStatusApplication _critStatusApplication;
 		private readonly IDefinitionRepository _definitionRepo;
 		private readonly IReportCombatData _actWrapper;
@@ -35,13 +35,13 @@ namespace FFXIV_ACT_Plugin.Parse
 		public DoTSimulator(
 			IActionList actionList, IPotencyStatusApplication statusApplication,
 			CritDhStatusApplication critStatusApplication, IDefinitionRepository definitionRepo,
-			ISettingsMediator settingsManager, IStatusList statusList, IReportCombatData actWrapper)
+			ISettingsMediator settingsMediator, IStatusList statusList, IReportCombatData actWrapper)
 		{
 			_definitionRepo = definitionRepo;
 			_actionList = actionList;
 			_statusApplication = statusApplication;
 			_critStatusApplication = critStatusApplication;
-			_settingsManager = settingsManager;
+			_settingsMediator = settingsMediator;
 			_statusList = statusList;
 			_actWrapper = actWrapper;
 			_random = new Random();
@@ -61,7 +61,7 @@ namespace FFXIV_ACT_Plugin.Parse
 			if (status.ActionEffect == null && status.StatusId != StatusId.Kardia && status.StatusId != StatusId.Kardion
 				&& status.StatusId != StatusId.PrimevalImpulse && status.StatusId != StatusId.EarthsResolve && status.StatusId != StatusId.Seraphism)
 			{
-				_settingsManager.AddExceptionMessage(status.Timestamp, $"Status Effect {status.StatusId:X2} {status.Definition?.Name} landed on {target.Id:X4} but no ActionEffect found.");
+				_settingsMediator.AddExceptionMessage(status.Timestamp, $"Status Effect {status.StatusId:X2} {status.Definition?.Name} landed on {target.Id:X4} but no ActionEffect found.");
 			}
 
 			// Sacred Soil ground ticks are skipped for casters below level 78, where the status
@@ -111,7 +111,7 @@ namespace FFXIV_ACT_Plugin.Parse
 			TimeProc timeProc = _definitionRepo.GetStatusEffectById(statusId)?.TimeProc;
 			if (timeProc == null)
 			{
-				_settingsManager?.ProcessException(timestamp, $"DoT landed on target {targetId:X4} for Status Id {statusId:X2} but no DoT definition found.");
+				_settingsMediator?.ProcessException(timestamp, $"DoT landed on target {targetId:X4} for Status Id {statusId:X2} but no DoT definition found.");
 				return null;
 			}
 
@@ -210,7 +210,7 @@ namespace FFXIV_ACT_Plugin.Parse
 		/// </summary>
 		public void ProcessTick(EnvironmentState state, DateTime timestamp, bool isHoT, uint targetId, uint statusId, uint amount, uint targetCurrentHp, uint targetMaxHp, uint sourceId)
 		{
-			if (_settingsManager.ParseSettings.ShowRealDoTTicks)
+			if (_settingsMediator.ParseSettings.ShowRealDoTTicks)
 				_actWrapper.AddDoTEntry(state, timestamp, 0, targetId, new DoTEffectEntry
 				{
 					ActionName = isHoT ? "Real HoT Tick" : "Real DoT Tick",
@@ -378,8 +378,8 @@ namespace FFXIV_ACT_Plugin.Parse
 				if (isHoT && targetId > 0x40000000U || !isHoT && targetId < 0x40000000U)
 					return;
 				
-				if (_settingsManager.ParseSettings.ShowRealDoTTicks)
-					_settingsManager?.ProcessException(timestamp, $"Combined {(isHoT ? "HoT" : "DoT")} landed on target [{targetId:X4}] but no effect found.");
+				if (_settingsMediator.ParseSettings.ShowRealDoTTicks)
+					_settingsMediator?.ProcessException(timestamp, $"Combined {(isHoT ? "HoT" : "DoT")} landed on target [{targetId:X4}] but no effect found.");
 				return;
 			}
 
@@ -396,7 +396,7 @@ namespace FFXIV_ACT_Plugin.Parse
 				var sourceCritAmount = simulatedDamage.CalculatedCritRate - simulatedDamage.CritBuffAmount / 100 + 1.35;
 				if (sourceCritAmount < 1.4) sourceCritAmount = 1.4;
 				
-				if (_settingsManager.ParseSettings.SimulateIndividualDoTCrits)
+				if (_settingsMediator.ParseSettings.SimulateIndividualDoTCrits)
 				{
 					if (critTesting && directhitTesting)
 						trueValue = (int) (trueValue * sourceCritAmount * 1.25);

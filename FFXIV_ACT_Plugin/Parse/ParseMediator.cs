@@ -11,15 +11,15 @@ namespace FFXIV_ACT_Plugin.Parse
     {
         private readonly EnvironmentState _liveEnvironmentState = new EnvironmentState();
         private readonly EnvironmentState _importEnvironmentState = new EnvironmentState();
-        private readonly ISettingsMediator _settingsManager;
+        private readonly ISettingsMediator _settingsMediator;
         private readonly IBenchmarkRepository _benchmarkRepository;
         private readonly ParseStrategyFactory _parseStrategyFactory;
         private readonly IDeferredEventProcessor _deferredEventProcessor;
 
-        public ParseMediator(ParseStrategyFactory parseStrategyFactory, ISettingsMediator settingsManager, IBenchmarkRepository benchmarkRepository, IDeferredEventProcessor deferredEventProcessor)
+        public ParseMediator(ParseStrategyFactory parseStrategyFactory, ISettingsMediator settingsMediator, IBenchmarkRepository benchmarkRepository, IDeferredEventProcessor deferredEventProcessor)
         {
             _parseStrategyFactory = parseStrategyFactory;
-            _settingsManager = settingsManager;
+            _settingsMediator = settingsMediator;
             _benchmarkRepository = benchmarkRepository;
             _deferredEventProcessor = deferredEventProcessor;
         }
@@ -42,7 +42,7 @@ namespace FFXIV_ACT_Plugin.Parse
         {
             if (!logLine.Contains('|'))
             {
-                _settingsManager.AddExceptionMessage(DateTime.Now, $"missing field delimieter. Line={logLine}");
+                _settingsMediator.AddExceptionMessage(DateTime.Now, $"missing field delimieter. Line={logLine}");
                 return (line: logLine, type: 0);
             }
 
@@ -50,13 +50,13 @@ namespace FFXIV_ACT_Plugin.Parse
 
             if (!Enum.TryParse(data[0], out LogMessageType type))
             {
-                _settingsManager.AddExceptionMessage(DateTime.Now, $"Bad LogMessageType: {logLine}");
+                _settingsMediator.AddExceptionMessage(DateTime.Now, $"Bad LogMessageType: {logLine}");
                 return (line: logLine, type: 0);
             }
 
             if (timestamp == DateTime.MinValue)
             {
-                _settingsManager.AddExceptionMessage(DateTime.Now, $"Bad Timestamp: {logLine}");
+                _settingsMediator.AddExceptionMessage(DateTime.Now, $"Bad Timestamp: {logLine}");
                 return (line: logLine, type: (int)type);
             }
 
@@ -76,19 +76,19 @@ namespace FFXIV_ACT_Plugin.Parse
             }
             catch (LineParseException exception)
             {
-                _settingsManager.AddExceptionMessage(timestamp, $"LineParse error in {exception.TargetSite?.Name}(): {exception.Message}");
+                _settingsMediator.AddExceptionMessage(timestamp, $"LineParse error in {exception.TargetSite?.Name}(): {exception.Message}");
             }
             catch (LineFormatException exception)
             {
-                _settingsManager.AddExceptionMessage(timestamp, $"LineFormat error in {exception.TargetSite?.Name}(): {exception.Message}");
+                _settingsMediator.AddExceptionMessage(timestamp, $"LineFormat error in {exception.TargetSite?.Name}(): {exception.Message}");
             }
             catch (LookupException exception)
             {
-                _settingsManager.AddExceptionMessage(timestamp, $"Lookup error in {exception.TargetSite?.Name}(): {exception.Message}");
+                _settingsMediator.AddExceptionMessage(timestamp, $"Lookup error in {exception.TargetSite?.Name}(): {exception.Message}");
             }
             catch (Exception exception)
             {
-                _settingsManager.AddExceptionMessage(timestamp, $"Exception: {exception}");
+                _settingsMediator.AddExceptionMessage(timestamp, $"Exception: {exception}");
             }
 
             if (type == LogMessageType.PacketDump)

@@ -15,16 +15,16 @@ namespace FFXIV_ACT_Plugin.Parse
     /// </summary>
     public class ReportCombatData : IReportCombatData
     {
-        private readonly ISettingsMediator _settingsManager;
+        private readonly ISettingsMediator _settingsMediator;
         private readonly IActWrapper _actWrapper;
         private readonly INameResource _nameResource;
         private readonly IBenchmarkRepository _benchmarkRepository;
 
-        public ReportCombatData(ISettingsMediator settingsManager, IActWrapper actWrapper, INameResource nameResource, IBenchmarkRepository benchmarkRepository)
+        public ReportCombatData(ISettingsMediator settingsMediator, IActWrapper actWrapper, INameResource nameResource, IBenchmarkRepository benchmarkRepository)
         {
             _actWrapper = actWrapper;
             _nameResource = nameResource;
-            _settingsManager = settingsManager;
+            _settingsMediator = settingsMediator;
             _benchmarkRepository = benchmarkRepository;
         }
 
@@ -419,7 +419,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 string sourceName = GetCombatantName(state, sourceId);
                 string targetName = GetCombatantName(state, targetId);
 
-                if (!_settingsManager.ParseSettings.DisableCombinePets && state.Combatants.TryGetValue(targetId, out var targetState) && _nameResource.IsTurret(targetState.BNpcNameId))
+                if (!_settingsMediator.ParseSettings.DisableCombinePets && state.Combatants.TryGetValue(targetId, out var targetState) && _nameResource.IsTurret(targetState.BNpcNameId))
                 {
                     return;
                 }
@@ -593,7 +593,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 // When pets are combined, a pet with a known owner takes the owner's name, so its
                 // actions count as the owner's. Any other owned combatant is shown as "name
                 // (owner)".
-                if (!_settingsManager.ParseSettings.DisableCombinePets && !string.IsNullOrWhiteSpace(parentName) && _nameResource.IsPet(combatant.BNpcNameId))
+                if (!_settingsMediator.ParseSettings.DisableCombinePets && !string.IsNullOrWhiteSpace(parentName) && _nameResource.IsPet(combatant.BNpcNameId))
                 {
                     return parentName;
                 }
@@ -646,7 +646,7 @@ namespace FFXIV_ACT_Plugin.Parse
         /// </summary>
         private bool CheckParseFilter(EnvironmentState state, uint sourceId, uint targetId, bool death = false)
         {
-            if (_settingsManager.ParseSettings.ParseFilter == ParseFilterMode.All)
+            if (_settingsMediator.ParseSettings.ParseFilter == ParseFilterMode.All)
             {
                 return true;
             }
@@ -688,7 +688,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 return false;
             }
 
-            if (_settingsManager.ParseSettings.ParseFilter == ParseFilterMode.PartyOnly)
+            if (_settingsMediator.ParseSettings.ParseFilter == ParseFilterMode.PartyOnly)
             {
                 // Party mode only looks at the first PartyCount ids; alliance mode searches the
                 // whole list. Owners count too, so party members' pets pass.
@@ -698,7 +698,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 if (target != null && state.PartyMembers.Take((int)state.PartyCount).Contains(target.ParentId)) return true;
                 if (source != null && state.PartyMembers.Take((int)state.PartyCount).Contains(source.ParentId)) return true;
             }
-            else if (_settingsManager.ParseSettings.ParseFilter == ParseFilterMode.AllianceOnly)
+            else if (_settingsMediator.ParseSettings.ParseFilter == ParseFilterMode.AllianceOnly)
             {
                 if (target != null && state.PartyMembers.Contains(target.Id)) return true;
                 if (source != null && state.PartyMembers.Contains(source.Id)) return true;

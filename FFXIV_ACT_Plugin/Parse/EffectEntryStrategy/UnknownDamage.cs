@@ -8,11 +8,11 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
     /// </summary>
     public class UnknownDamage : IEffectEntryStrategy
     {
-        private readonly ISettingsMediator _settingsManager;
+        private readonly ISettingsMediator _settingsMediator;
 
-        public UnknownDamage(ISettingsMediator settingsManager)
+        public UnknownDamage(ISettingsMediator settingsMediator)
         {
-            _settingsManager = settingsManager;
+            _settingsMediator = settingsMediator;
         }
 
         public Type[] EffectEntryTypes => new[] { typeof(DamageEffectEntry) };
@@ -55,7 +55,7 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
 
             // The null-conditional operators mean a missing settings mediator skips the report
             // without throwing.
-            _settingsManager?.ProcessException(actionEffect.Timestamp, "Unknown Damage Proc: " + actionEffect.Definition?.Name);
+            _settingsMediator?.ProcessException(actionEffect.Timestamp, "Unknown Damage Proc: " + actionEffect.Definition?.Name);
         }
     }
 }

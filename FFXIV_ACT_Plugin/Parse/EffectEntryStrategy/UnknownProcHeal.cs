@@ -10,11 +10,11 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
     /// </summary>
     public class UnknownProcHeal : IEffectEntryStrategy
     {
-        private readonly ISettingsMediator _settingsManager;
+        private readonly ISettingsMediator _settingsMediator;
 
-        public UnknownProcHeal(ISettingsMediator settingsManager)
+        public UnknownProcHeal(ISettingsMediator settingsMediator)
         {
-            _settingsManager = settingsManager;
+            _settingsMediator = settingsMediator;
         }
 
         public Type[] EffectEntryTypes => new[] { typeof(HealEffectEntry) };
@@ -54,8 +54,8 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
             healEntry.ProcSourceId = actionEffect.SourceId;
             healEntry.ProcTargetId = healEntry.IsSourceEntry ? actionEffect.SourceId : actionEffect.TargetId;
             
-            // Unlike the damage version, this call has no null check on _settingsManager.
-            _settingsManager.AddExceptionMessage(actionEffect.Timestamp, "Unknown Heal Proc: " + actionEffect.Definition.Name);
+            // Unlike the damage version, this call has no null check on _settingsMediator.
+            _settingsMediator.AddExceptionMessage(actionEffect.Timestamp, "Unknown Heal Proc: " + actionEffect.Definition.Name);
         }
     }
 }

@@ -8,11 +8,11 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
     /// </summary>
     public class ParseStrategyDebugMessage : IParseStrategy
     {
-        private readonly FFXIV_ACT_Plugin.Config.ISettingsMediator _settingsManager;
+        private readonly FFXIV_ACT_Plugin.Config.ISettingsMediator _settingsMediator;
 
-        public ParseStrategyDebugMessage(FFXIV_ACT_Plugin.Config.ISettingsMediator settingsManager)
+        public ParseStrategyDebugMessage(FFXIV_ACT_Plugin.Config.ISettingsMediator settingsMediator)
         {
-            _settingsManager = settingsManager;
+            _settingsMediator = settingsMediator;
         }
 
         public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
@@ -29,7 +29,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             // This decoder notice is skipped because it would otherwise flood the log.
             if (!message.Contains("TCPDecoder: packet data already processed"))
             {
-                _settingsManager?.ProcessException(timestamp, message);
+                _settingsMediator?.ProcessException(timestamp, message);
             }
         }
     }
