@@ -67,23 +67,23 @@ namespace FFXIV_ACT_Plugin.Parse
 
             for (int i = SimulatedDamage.Count - 1; i >= 0; i--)
             {
-                SimulatedDamageState state2 = SimulatedDamage[i];
+                SimulatedDamageState simulatedDamage = SimulatedDamage[i];
                 // With no ticks yet, or for fake AoE or encounter ticks, the expiry is counted
                 // from the start, assuming 3 seconds per tick. For example, 10 max ticks expires
                 // 30 seconds plus 5 seconds after the start.
-                if (state2.LastTickTimestamp == DateTime.MinValue || state2.TickType == TimeProc.TickType.AoEFake || state2.TickType == TimeProc.TickType.Encounter)
+                if (simulatedDamage.LastTickTimestamp == DateTime.MinValue || simulatedDamage.TickType == TimeProc.TickType.AoEFake || simulatedDamage.TickType == TimeProc.TickType.Encounter)
                 {
-                    if (timestamp.Subtract(state2.Timestamp.AddSeconds(state2.MaxTicks * 3)).TotalMilliseconds > STATUS_TIMEOUT)
+                    if (timestamp.Subtract(simulatedDamage.Timestamp.AddSeconds(simulatedDamage.MaxTicks * 3)).TotalMilliseconds > STATUS_TIMEOUT)
                     {
-                        _settingsMediator.AddExceptionMessage(timestamp, $"SimulatedDamage Timeout with no ticks/GroundAoE: Removing status {state2.StatusId:X2} {state2.ActionName} from {state2.TargetId:X4}.");
+                        _settingsMediator.AddExceptionMessage(timestamp, $"SimulatedDamage Timeout with no ticks/GroundAoE: Removing status {simulatedDamage.StatusId:X2} {simulatedDamage.ActionName} from {simulatedDamage.TargetId:X4}.");
                         SimulatedDamage.RemoveAt(i);
                     }
                 }
-                else if (state2.UsedTicks >= state2.MaxTicks)
+                else if (simulatedDamage.UsedTicks >= simulatedDamage.MaxTicks)
                 {
                     SimulatedDamage.RemoveAt(i);
                 }
-                else if (timestamp.Subtract(state2.LastTickTimestamp.AddSeconds((state2.MaxTicks - state2.UsedTicks) * 3)).TotalMilliseconds > STATUS_TIMEOUT)
+                else if (timestamp.Subtract(simulatedDamage.LastTickTimestamp.AddSeconds((simulatedDamage.MaxTicks - simulatedDamage.UsedTicks) * 3)).TotalMilliseconds > STATUS_TIMEOUT)
                 {
                     SimulatedDamage.RemoveAt(i);
                 }
