@@ -23,7 +23,7 @@ namespace FFXIV_ACT_Plugin.Parse
         /// The high bit of Flags2 marks an effect that applies to the source rather than the
         /// target.
         /// </summary>
-        public bool IsSourceEntry => (Flags2 & 128) != 0;
+        public bool IsSourceEntry => (Flags2 & 0x80) != 0;
 
         public byte EffectIndex { get; set; }
     }
