@@ -18,7 +18,7 @@ namespace FFXIV_ACT_Plugin.Parse
 		private readonly ISettingsMediator _settingsMediator;
 		private readonly CritDhStatusApplication _critStatusApplication;
 		private readonly IDefinitionRepository _definitionRepo;
-		private readonly IReportCombatData _actWrapper;
+		private readonly IReportCombatData _reportCombatData;
 		private readonly IStatusList _statusList;
 		private readonly Random _random;
 		/// <summary>
@@ -35,7 +35,7 @@ namespace FFXIV_ACT_Plugin.Parse
 		public DoTSimulator(
 			IActionList actionList, IPotencyStatusApplication statusApplication,
 			CritDhStatusApplication critStatusApplication, IDefinitionRepository definitionRepo,
-			ISettingsMediator settingsMediator, IStatusList statusList, IReportCombatData actWrapper)
+			ISettingsMediator settingsMediator, IStatusList statusList, IReportCombatData reportCombatData)
 		{
 			_definitionRepo = definitionRepo;
 			_actionList = actionList;
@@ -43,7 +43,7 @@ namespace FFXIV_ACT_Plugin.Parse
 			_critStatusApplication = critStatusApplication;
 			_settingsMediator = settingsMediator;
 			_statusList = statusList;
-			_actWrapper = actWrapper;
+			_reportCombatData = reportCombatData;
 			_random = new Random();
 		}
 
@@ -211,7 +211,7 @@ namespace FFXIV_ACT_Plugin.Parse
 		public void ProcessTick(EnvironmentState state, DateTime timestamp, bool isHoT, uint targetId, uint statusId, uint amount, uint targetCurrentHp, uint targetMaxHp, uint sourceId)
 		{
 			if (_settingsMediator.ParseSettings.ShowRealDoTTicks)
-				_actWrapper.AddDoTEntry(state, timestamp, 0, targetId, new DoTEffectEntry
+				_reportCombatData.AddDoTEntry(state, timestamp, 0, targetId, new DoTEffectEntry
 				{
 					ActionName = isHoT ? "Real HoT Tick" : "Real DoT Tick",
 					Value = (ushort) amount,
@@ -240,7 +240,7 @@ namespace FFXIV_ACT_Plugin.Parse
 				// Ground entries use Damage for HoTs and Heal for DoTs, the opposite of the
 				// real-tick entry above; changing one side alone would mislabel the tracker
 				// entries.
-				_actWrapper.AddDoTEntry(state, timestamp, sourceId, targetId, new DoTEffectEntry
+				_reportCombatData.AddDoTEntry(state, timestamp, sourceId, targetId, new DoTEffectEntry
 				{
 					AppliedStatusEffects = "",
 					SourceCritRate = 0,
@@ -271,7 +271,7 @@ namespace FFXIV_ACT_Plugin.Parse
 				// Picks the state waiting longest since its last tick; one that never ticked
 				// counts as having ticked 3 seconds before it was applied.
 				var lastAppliedDamageState = tickingDamageStates.OrderByDescending(x => timestamp.Subtract(x.LastTickTimestamp == DateTime.MinValue ? x.Timestamp.AddSeconds(-3) : x.LastTickTimestamp).TotalMilliseconds).First();
-				_actWrapper.AddDoTEntry(state, timestamp, lastAppliedDamageState.SourceId, targetId, new DoTEffectEntry
+				_reportCombatData.AddDoTEntry(state, timestamp, lastAppliedDamageState.SourceId, targetId, new DoTEffectEntry
 				{
 					AppliedStatusEffects = "",
 					SourceCritRate = 0,
@@ -290,7 +290,7 @@ namespace FFXIV_ACT_Plugin.Parse
 			}
 			else
 			{
-				_actWrapper.AddDoTEntry(state, timestamp, 0, targetId, new DoTEffectEntry
+				_reportCombatData.AddDoTEntry(state, timestamp, 0, targetId, new DoTEffectEntry
 				{
 					ActionName = actionName ?? "",
 					Value = (ushort) (amount & 0xFFFF),
@@ -416,7 +416,7 @@ namespace FFXIV_ACT_Plugin.Parse
 				// Hack for Dot Ticks that have no effect on amounts
 				if (amount == 0) trueValue = 0;
 
-				_actWrapper.AddDoTEntry(state, timestamp, simulatedDamage.SourceId, targetId, new DoTEffectEntry
+				_reportCombatData.AddDoTEntry(state, timestamp, simulatedDamage.SourceId, targetId, new DoTEffectEntry
 				{
 					AppliedPotencyMultiplier = simulatedDamage.AppliedPotencyMultiplier,
 					DoTBaseDamage = simulatedDamage.SimulatedAmount,
@@ -446,7 +446,7 @@ namespace FFXIV_ACT_Plugin.Parse
 		public void ProcessRemovedDeferredTick(EnvironmentState state, DateTime timestamp, DeferredEvent deferredEvent)
 		{
 			var actionName = _statusList.GetStatusNameByID(deferredEvent.StatusId);
-			_actWrapper.AddDoTEntry(state, timestamp, 0, deferredEvent.TargetId, new DoTEffectEntry
+			_reportCombatData.AddDoTEntry(state, timestamp, 0, deferredEvent.TargetId, new DoTEffectEntry
 			{
 				AppliedStatusEffects = "",
 				SourceCritRate = 0,
@@ -483,7 +483,7 @@ namespace FFXIV_ACT_Plugin.Parse
 					DeferredEvent deferredEvent = target.DeferredEvents[j];
 					if (deferredEvent.StatusId == statusId)
 					{
-						_actWrapper.AddDoTEntry(state, timestamp, sourceId, target.Id, new DoTEffectEntry
+						_reportCombatData.AddDoTEntry(state, timestamp, sourceId, target.Id, new DoTEffectEntry
 						{
 							AppliedStatusEffects = "",
 							SourceCritRate = 0,

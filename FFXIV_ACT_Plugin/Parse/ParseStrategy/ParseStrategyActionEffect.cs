@@ -16,15 +16,15 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 		/// </summary>
 		private const byte ACT_Offset = 8;
 
-		private readonly IReportCombatData _actWrapper;
+		private readonly IReportCombatData _reportCombatData;
 		private readonly IEffectEntryStrategyMediator _mediator;
 		private readonly IDefinitionRepository _definitionRepo;
 		private readonly IActionList _actionList;
 		private readonly IDoTSimulator _dotSimulator;
 
-		public ParseStrategyActionEffect( IReportCombatData actWrapper, IEffectEntryStrategyMediator mediator, IDoTSimulator dotSimulator, IDefinitionRepository definitionRepo, IActionList actionList)
+		public ParseStrategyActionEffect( IReportCombatData reportCombatData, IEffectEntryStrategyMediator mediator, IDoTSimulator dotSimulator, IDefinitionRepository definitionRepo, IActionList actionList)
 		{
-			_actWrapper = actWrapper;
+			_reportCombatData = reportCombatData;
 			_actionList = actionList;
 			_mediator = mediator;
 			_definitionRepo = definitionRepo;
@@ -214,7 +214,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 				{
 					// Proc ids, when set by a strategy, override the line's source and target;
 					// source-side entries land on the source.
-					_actWrapper.AddDamageEntry( state, timestamp,
+					_reportCombatData.AddDamageEntry( state, timestamp,
 						dmgEntry.ProcSourceId > 0 ? dmgEntry.ProcSourceId : effect.SourceId,
 						dmgEntry.ProcTargetId > 0 ? dmgEntry.ProcTargetId :
 							entry.IsSourceEntry ? effect.SourceId : effect.TargetId,
@@ -222,7 +222,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 				}
 				else if( entry is HealEffectEntry healEntry )
 				{
-					_actWrapper.AddHealEntry( state, timestamp,
+					_reportCombatData.AddHealEntry( state, timestamp,
 						healEntry.ProcSourceId > 0 ? healEntry.ProcSourceId : effect.SourceId,
 						healEntry.ProcTargetId > 0 ? healEntry.ProcTargetId :
 							entry.IsSourceEntry ? effect.SourceId : effect.TargetId,
@@ -232,7 +232,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 				{
 					// Resource entries ignore proc ids and always use the line's source as
 					// attacker.
-					_actWrapper.AddResourceEntry( state, timestamp, sourceId, resourceEntry.IsSourceEntry ? sourceId : targetId, resourceEntry );
+					_reportCombatData.AddResourceEntry( state, timestamp, sourceId, resourceEntry.IsSourceEntry ? sourceId : targetId, resourceEntry );
 				}
 			}
 
@@ -241,7 +241,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 				               || (x.EntryType == EffectEntryType.ApplyStatusEffectSource) || (x.EntryType == EffectEntryType.ApplyStatusEffectTarget) ) )
 			{
 				var actionName = _actionList.GetActionNameByID( effect.ActionId );
-				_actWrapper.AddActionEntry( state, timestamp, effect.SourceId, effect.TargetId, actionName );
+				_reportCombatData.AddActionEntry( state, timestamp, effect.SourceId, effect.TargetId, actionName );
 			}
 		}
 	}

@@ -9,16 +9,16 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
     public class ParseStrategyAddStatus : IParseStrategy
     {
         private readonly FFXIV_ACT_Plugin.Resource.IStatusList _statusList;
-        private readonly IReportCombatData _actWrapper;
+        private readonly IReportCombatData _reportCombatData;
         private readonly FFXIV_ACT_Plugin.Resource.IDefinitionRepository _definitionRepo;
         private readonly DamageShieldSimulator _damageShieldSimulator;
         private readonly IDoTSimulator _dotSimulator;
         private readonly FFXIV_ACT_Plugin.Config.ISettingsMediator _settingsMediator;
 
-        public ParseStrategyAddStatus(FFXIV_ACT_Plugin.Resource.IStatusList statusList, IReportCombatData actWrapper, FFXIV_ACT_Plugin.Config.ISettingsMediator settingsMediator, DamageShieldSimulator damageShieldSimulator, FFXIV_ACT_Plugin.Resource.IDefinitionRepository definitionRepo, IDoTSimulator dotSimulator)
+        public ParseStrategyAddStatus(FFXIV_ACT_Plugin.Resource.IStatusList statusList, IReportCombatData reportCombatData, FFXIV_ACT_Plugin.Config.ISettingsMediator settingsMediator, DamageShieldSimulator damageShieldSimulator, FFXIV_ACT_Plugin.Resource.IDefinitionRepository definitionRepo, IDoTSimulator dotSimulator)
         {
             _statusList = statusList;
-            _actWrapper = actWrapper;
+            _reportCombatData = reportCombatData;
             _damageShieldSimulator = damageShieldSimulator;
             _definitionRepo = definitionRepo;
             _dotSimulator = dotSimulator;
@@ -74,7 +74,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             // read the updated duration, param and effect bytes from it.
             var status = AddOrUpdateStatus(timestamp, target, sourceId, statusId, duration, statusParam, actionEffect);
 
-            _actWrapper.AddStatusEffect(state, timestamp, statusName, sourceId, targetId, status.Duration, status.Param1, status.EffectByte0, status.EffectByte1, status.EffectByte2);
+            _reportCombatData.AddStatusEffect(state, timestamp, statusName, sourceId, targetId, status.Duration, status.Param1, status.EffectByte0, status.EffectByte1, status.EffectByte2);
             _damageShieldSimulator.ProcessDamageShield(state, status, source, target);
             _dotSimulator.CreateSimulatedDamageState(state, status, target);
             // Runs last so that ticks which arrived before this status was added can now be

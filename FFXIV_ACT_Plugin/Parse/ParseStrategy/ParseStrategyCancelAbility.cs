@@ -9,13 +9,13 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
     public class ParseStrategyCancelAbility : IParseStrategy
     {
         private readonly FFXIV_ACT_Plugin.Resource.IActionList _actionlist;
-        private readonly IReportCombatData _actWrapper;
+        private readonly IReportCombatData _reportCombatData;
         private readonly FFXIV_ACT_Plugin.Resource.IDefinitionRepository _definitionRepo;
 
-        public ParseStrategyCancelAbility(FFXIV_ACT_Plugin.Resource.IActionList actionlist, IReportCombatData actWrapper, FFXIV_ACT_Plugin.Resource.IDefinitionRepository definitionRepo)
+        public ParseStrategyCancelAbility(FFXIV_ACT_Plugin.Resource.IActionList actionlist, IReportCombatData reportCombatData, FFXIV_ACT_Plugin.Resource.IDefinitionRepository definitionRepo)
         {
             _actionlist = actionlist;
-            _actWrapper = actWrapper;
+            _reportCombatData = reportCombatData;
             _definitionRepo = definitionRepo;
         }
 
@@ -51,7 +51,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
             // When the action has no definition, it is reported as neither heal nor damage.
             // data[6] is passed on as given.
-            _actWrapper.AddCancelEntry(state, timestamp, sourceId, targetId, actionName, data[6], action?.IsHeal ?? false, action?.IsDamage ?? false);
+            _reportCombatData.AddCancelEntry(state, timestamp, sourceId, targetId, actionName, data[6], action?.IsHeal ?? false, action?.IsDamage ?? false);
         }
     }
 }

@@ -5,11 +5,11 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
     /// </summary>
     public class ParseStrategyDeath : IParseStrategy
     {
-        private readonly IReportCombatData _actWrapper;
+        private readonly IReportCombatData _reportCombatData;
 
-        public ParseStrategyDeath(IReportCombatData actWrapper)
+        public ParseStrategyDeath(IReportCombatData reportCombatData)
         {
-            _actWrapper = actWrapper;
+            _reportCombatData = reportCombatData;
         }
 
         public void Parse(EnvironmentState state, System.DateTime timestamp, string[] data)
@@ -29,7 +29,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
                 throw new LineParseException("Cannot parse Source Id.") { LineData = data };
             }
 
-            _actWrapper.AddDeathEntry(state, timestamp, sourceId, targetId);
+            _reportCombatData.AddDeathEntry(state, timestamp, sourceId, targetId);
         }
     }
 }

@@ -12,11 +12,11 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
         private static readonly string _echoBuffKorean = @"'초월하는 힘'을 발휘하여 공격력, HP 회복 효과, 최대 HP가 (?<amount>[\d]+)\% 상승했습니다.";
         private static readonly System.Text.RegularExpressions.Regex _regexEchoBuffEnglish = new System.Text.RegularExpressions.Regex(_echoBuffEnglish, System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         private static readonly System.Text.RegularExpressions.Regex _regexEchoBuffKorean = new System.Text.RegularExpressions.Regex(_echoBuffKorean, System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-        private readonly IReportCombatData _actWrapper;
+        private readonly IReportCombatData _reportCombatData;
 
-        public ParseStrategyLogLine(IReportCombatData actWrapper)
+        public ParseStrategyLogLine(IReportCombatData reportCombatData)
         {
-            _actWrapper = actWrapper;
+            _reportCombatData = reportCombatData;
         }
 
         public void Parse(EnvironmentState state, DateTime timestamp, string[] data)
@@ -29,7 +29,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             {
                 var lowerString = data[4]?.ToLowerInvariant()?.Trim();
 
-                _actWrapper.EchoCommand(lowerString);
+                _reportCombatData.EchoCommand(lowerString);
             }
 
             if (messageId == 0x39) // Echo response

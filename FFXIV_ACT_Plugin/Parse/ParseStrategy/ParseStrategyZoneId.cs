@@ -7,11 +7,11 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
     public class ParseStrategyZoneId : IParseStrategy
     {
         private readonly ITerritoryList _territoryList;
-        private readonly IReportCombatData _reportData;
+        private readonly IReportCombatData _reportCombatData;
 
-        public ParseStrategyZoneId(IReportCombatData actWrapper, ITerritoryList territoryList)
+        public ParseStrategyZoneId(IReportCombatData reportCombatData, ITerritoryList territoryList)
         {
-            _reportData = actWrapper;
+            _reportCombatData = reportCombatData;
             _territoryList = territoryList;
         }
 
@@ -40,8 +40,8 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
 
                 // Combat is stopped before the territory name changes, so no encounter spans two
                 // zones.
-                _reportData.StopCombat(false);
-                _reportData.ChangeTerritory(newZoneName);
+                _reportCombatData.StopCombat(false);
+                _reportCombatData.ChangeTerritory(newZoneName);
             }
         }
     }
