@@ -63,7 +63,7 @@ namespace FFXIV_ACT_Plugin.Parse.ParseStrategy
             var timeProc = _definitionRepository.GetStatusEffectById(statusId)?.TimeProc;
             // Deferred events for this status are flushed on every combatant that holds one before
             // the status itself is removed.
-            if ((object)timeProc != null)
+            if (timeProc != null)
             {
                 var combatantsWithStatus = state.Combatants.Values.Where(x =>
                     x.DeferredEvents.Any(y => 
