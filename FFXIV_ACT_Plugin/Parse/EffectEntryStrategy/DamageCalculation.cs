@@ -268,9 +268,9 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
             // about 0.27.
             if (effect.CritBuffAmount == 0)
             {
-                var penalty = effect.IsCritical ? 1.0 : 0;
+                var crit = effect.IsCritical ? 1.0 : 0;
                 source.Tracking.CriticalDamageRate =
-                    (((source.Tracking.CriticalDamageRate * source.Tracking.CriticalDamageRateSwings) + penalty) /
+                    (((source.Tracking.CriticalDamageRate * source.Tracking.CriticalDamageRateSwings) + crit) /
                      (source.Tracking.CriticalDamageRateSwings + 1));
                 source.Tracking.CriticalDamageRateSwings++;
             }
@@ -337,9 +337,9 @@ namespace FFXIV_ACT_Plugin.Parse.EffectEntryStrategy
 
             if (effect.CritBuffAmount == 0)
             {
-                var penalty = effect.IsCritical ? 1.0 : 0;
+                var crit = effect.IsCritical ? 1.0 : 0;
                 source.Tracking.CriticalDamageRate =
-                    (((source.Tracking.CriticalDamageRate * source.Tracking.CriticalDamageRateSwings) + penalty) /
+                    (((source.Tracking.CriticalDamageRate * source.Tracking.CriticalDamageRateSwings) + crit) /
                      (source.Tracking.CriticalDamageRateSwings + 1));
                 source.Tracking.CriticalDamageRateSwings++;
             }
