@@ -97,7 +97,7 @@ namespace FFXIV_ACT_Plugin.Parse
                 }
                 else if (potency.Type == Potency.EffectType.IncreaseDamage && isSource)
                 {
-                    var amount = (double)potency.Amount;
+                    var amount = potency.Amount;
                     entry.CalculatedPotency *= 1 + (amount / 100);
                     entry.AppliedStatusEffects += $"{effect.Definition.Name}(P {amount}%) ";
                 }

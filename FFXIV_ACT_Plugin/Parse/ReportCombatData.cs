@@ -692,11 +692,11 @@ namespace FFXIV_ACT_Plugin.Parse
             {
                 // Party mode only looks at the first PartyCount ids; alliance mode searches the
                 // whole list. Owners count too, so party members' pets pass.
-                if (target != null && state.PartyMembers.Take((int)state.PartyCount).Contains(target.Id)) return true;
-                if (source != null && state.PartyMembers.Take((int)state.PartyCount).Contains(source.Id)) return true;
+                if (target != null && state.PartyMembers.Take(state.PartyCount).Contains(target.Id)) return true;
+                if (source != null && state.PartyMembers.Take(state.PartyCount).Contains(source.Id)) return true;
 
-                if (target != null && state.PartyMembers.Take((int)state.PartyCount).Contains(target.ParentId)) return true;
-                if (source != null && state.PartyMembers.Take((int)state.PartyCount).Contains(source.ParentId)) return true;
+                if (target != null && state.PartyMembers.Take(state.PartyCount).Contains(target.ParentId)) return true;
+                if (source != null && state.PartyMembers.Take(state.PartyCount).Contains(source.ParentId)) return true;
             }
             else if (_settingsMediator.ParseSettings.ParseFilter == ParseFilterMode.AllianceOnly)
             {
