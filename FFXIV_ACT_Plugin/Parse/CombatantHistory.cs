@@ -221,36 +221,36 @@ namespace FFXIV_ACT_Plugin.Parse
 
         public bool IsDarkArtsUp(Combatant actor, DateTime timestamp, uint SkillID)
         {
-            bool flag = false;
+            bool darkArtsUp = false;
             if (((actor != null) && (actor.jobid == 0x20)) && (new uint[] { 0xe27u, 0xe2bu, 0xe30u, 0xe31u, 0xe32u, 0xe39u, 0xe3bu, 0x1cdfu, 0x1ce0u }.Contains<uint>(SkillID) && _buffHistory.GetBuffForCombatant(actor.id, actor.id, timestamp, 0x2f0u, 0).Any<BuffEntry>()))
             {
-                flag = true;
+                darkArtsUp = true;
             }
-            return flag;
+            return darkArtsUp;
         }
 
         public int GetFesterPotencyIncrease(uint actorId, uint targetId, DateTime timestamp, ref string effects)
         {
-            int num = 0;
+            int potencyIncrease = 0;
             List<BuffEntry> source = (from x in _buffHistory.GetAllBuffsForCombatant(actorId, targetId, timestamp, 0)
                                       where x.ActorID == actorId && new uint[] { 0xb3u, 180u, 0xbdu, 0x4beU, 0x4bfU }.Contains(x.BuffID)
                                       select x).ToList<BuffEntry>();
             // Each group adds its 100 potency at most once, however many of its buffs are up. Only
             // buffs cast by this actor count.
-            int num2 = ((source.Where(x => (x.BuffID == 0xb3) || (x.BuffID == 0xbd) || (x.BuffID == 0x4be)).Count() > 0)) ? 1 : 0;
-            int num3 = ((source.Where(x => (x.BuffID == 180) || (x.BuffID == 0x4bf)).Count() > 0)) ? 1 : 0;
+            int bioUp = ((source.Where(x => (x.BuffID == 0xb3) || (x.BuffID == 0xbd) || (x.BuffID == 0x4be)).Count() > 0)) ? 1 : 0;
+            int miasmaUp = ((source.Where(x => (x.BuffID == 180) || (x.BuffID == 0x4bf)).Count() > 0)) ? 1 : 0;
             int potencyMultSingleBuff = 100;
-            if (num2 > 0)
+            if (bioUp > 0)
             {
-                num += potencyMultSingleBuff;
+                potencyIncrease += potencyMultSingleBuff;
                 effects = effects + string.Format("+({0}){1}, ", potencyMultSingleBuff, "bio");
             }
-            if (num3 > 0)
+            if (miasmaUp > 0)
             {
-                num += potencyMultSingleBuff;
+                potencyIncrease += potencyMultSingleBuff;
                 effects = effects + string.Format("+({0}){1}, ", potencyMultSingleBuff, "miasma");
             }
-            return num;
+            return potencyIncrease;
         }
 
         public void RecalculateCombatantPotency(LogEntry entry)
@@ -536,15 +536,15 @@ namespace FFXIV_ACT_Plugin.Parse
                     {
                         continue;
                     }
-                    decimal num6 = (tuple.effect.amount * tuple.buffstacks);
+                    decimal percent = (tuple.effect.amount * tuple.buffstacks);
                     if (tuple.buffamount != "")
                     {
                         // The two-character hex value from the effect bytes replaces amount ×
                         // stacks. For example, "0A" becomes 10, which is read as +10%.
-                        num6 = Convert.ToInt16(tuple.buffamount, 0x10);
+                        percent = Convert.ToInt16(tuple.buffamount, 0x10);
                     }
-                    effect *= 1m + (num6 / 100);
-                    effects = effects + $"({num6}){tuple.buff.name}, ";
+                    effect *= 1m + (percent / 100);
+                    effects = effects + $"({percent}){tuple.buff.name}, ";
                     // These buffs are removed from history as soon as they boost a hit. Every
                     // later hit is then computed without them, so calling this twice on the same
                     // hit changes the result.

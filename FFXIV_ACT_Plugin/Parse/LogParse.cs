@@ -368,18 +368,18 @@ namespace FFXIV_ACT_Plugin.Parse
                     _logParseFlyingText.Process(messageType, logEntry, data);
                     // The target id in field 5 is hex. If the id is unknown, the raw field is
                     // shown, and the amount comes from field 7 as decimal.
-                    Combatant combatant2 = _combatantHistory.GetCombatant(Convert.ToUInt32(data[5], 16));
+                    Combatant tickTarget = _combatantHistory.GetCombatant(Convert.ToUInt32(data[5], 16));
                     if (logEntry.swingtype == SwingTypeEnum.HoT)
                     {
-                        LogLineOut += "HoT Tick on " + (combatant2 == null ? data[5] : StringHelper.ToProperCase(combatant2.name)) + " for " + Convert.ToInt32(data[7]).ToString(CultureInfo.InvariantCulture) + " damage.";
+                        LogLineOut += "HoT Tick on " + (tickTarget == null ? data[5] : StringHelper.ToProperCase(tickTarget.name)) + " for " + Convert.ToInt32(data[7]).ToString(CultureInfo.InvariantCulture) + " damage.";
                     }
                     else if (logEntry.swingtype == SwingTypeEnum.DoT)
                     {
-                        LogLineOut += "DoT tick on " + (combatant2 == null ? data[5] : StringHelper.ToProperCase(combatant2.name)) + " for " + Convert.ToInt32(data[7]).ToString(CultureInfo.InvariantCulture) + " damage.";
+                        LogLineOut += "DoT tick on " + (tickTarget == null ? data[5] : StringHelper.ToProperCase(tickTarget.name)) + " for " + Convert.ToInt32(data[7]).ToString(CultureInfo.InvariantCulture) + " damage.";
                     }
                     else
                     {
-                        LogLineOut += "Unknown tick on " + (combatant2 == null ? data[5] : StringHelper.ToProperCase(combatant2.name)) + " for " + Convert.ToInt32(data[7]).ToString(CultureInfo.InvariantCulture) + " damage.";
+                        LogLineOut += "Unknown tick on " + (tickTarget == null ? data[5] : StringHelper.ToProperCase(tickTarget.name)) + " for " + Convert.ToInt32(data[7]).ToString(CultureInfo.InvariantCulture) + " damage.";
                     }
                     return;
                 case LogMessageType.NetworkAOEAbility:
@@ -388,24 +388,24 @@ namespace FFXIV_ACT_Plugin.Parse
                     {
                         return;
                     }
-                    Combatant combatant3 = _combatantHistory.GetCombatant(Convert.ToUInt32(data[3], 16));
-                    Combatant combatant4 = _combatantHistory.GetCombatant(Convert.ToUInt32(data[4], 16));
+                    Combatant caster = _combatantHistory.GetCombatant(Convert.ToUInt32(data[3], 16));
+                    Combatant castTarget = _combatantHistory.GetCombatant(Convert.ToUInt32(data[4], 16));
                     // An unknown skill is shown as "skill_" followed by its raw hex id.
-                    string abilityName3 = _resourceData.GetSkillNameByID(Convert.ToUInt32(data[2], 16)) ?? "";
-                    LogLineOut += ((combatant3 == null || string.IsNullOrEmpty(combatant3.name)) ? data[3] : StringHelper.ToProperCase(combatant3.name)) +
+                    string abilityName = _resourceData.GetSkillNameByID(Convert.ToUInt32(data[2], 16)) ?? "";
+                    LogLineOut += ((caster == null || string.IsNullOrEmpty(caster.name)) ? data[3] : StringHelper.ToProperCase(caster.name)) +
                     " starts using " +
-                    (string.IsNullOrEmpty(abilityName3) ? "skill_" + data[2] : StringHelper.ToProperCase(abilityName3)) +
+                    (string.IsNullOrEmpty(abilityName) ? "skill_" + data[2] : StringHelper.ToProperCase(abilityName)) +
                     " on " +
-                    ((combatant4 != null && !string.IsNullOrEmpty(combatant4.name)) ? StringHelper.ToProperCase(combatant4.name) ?? "" : data[4]) +
+                    ((castTarget != null && !string.IsNullOrEmpty(castTarget.name)) ? StringHelper.ToProperCase(castTarget.name) ?? "" : data[4]) +
                     ".";
                     return;
                 }
                 case LogMessageType.Network6D:
                 {
-                    List<uint> list3 = new List<uint>();
+                    List<uint> partyIds = new List<uint>();
                     // The member count is decimal and is passed on as given, even if it differs
                     // from the number of ids collected.
-                    int numPartyMembers3 = Convert.ToInt32(data[2], CultureInfo.InvariantCulture);
+                    int numPartyMembers = Convert.ToInt32(data[2], CultureInfo.InvariantCulture);
                     for (int i = 3; i < data.Length; i++)
                     {
                         if (string.IsNullOrEmpty(data[i]))
@@ -416,10 +416,10 @@ namespace FFXIV_ACT_Plugin.Parse
                         // Blank fields, zero and 0xE0000000 are left out of the party list.
                         if (partyId > 0 && partyId != 0xE0000000)
                         {
-                            list3.Add(partyId);
+                            partyIds.Add(partyId);
                         }
                     }
-                    _combatantHistory.SetCurrentPartyList(numPartyMembers3, list3);
+                    _combatantHistory.SetCurrentPartyList(numPartyMembers, partyIds);
                     LogLineOut += string.Join(":", data, 2, data.Length - 2);
                     return;
                 }
@@ -454,13 +454,13 @@ namespace FFXIV_ACT_Plugin.Parse
                 case LogMessageType.Log:
                 case LogMessageType.LogDebug:
                 case LogMessageType.ConfigInformation:
-                    string temp = String.Join(":", data, 2, data.Length - 2);
-                    LogLineOut += temp;
+                    string message = String.Join(":", data, 2, data.Length - 2);
+                    LogLineOut += message;
                     // Only with debug on, and never for lines mentioning these four network
                     // sources. The check runs on the whole output, including the prefix.
                     if (_showDebug && !LogLineOut.Contains("ProcessTCPInfo") && !LogLineOut.Contains("TCPNetworkMonitor") && !LogLineOut.Contains("TCPDecoder") && !LogLineOut.Contains("RawSocket"))
                     {
-                        _settingsManager.AddExceptionMessage(temp);
+                        _settingsManager.AddExceptionMessage(message);
                     }
                     return;
                 case LogMessageType.EventStatus:
