@@ -72,7 +72,7 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
                 var combatant = _combatantManager.GetCombatantById(pStatusEffectList.MessageHeader.ActorID);
                 // Packs the job and three levels one byte each. For example, job 0x13 with levels
                 // 90, 0 and 0 gives 0x00005A13.
-                uint classValues = (uint)pStatusEffectList.JobID + (((uint)pStatusEffectList.Level1) << 8) + (((uint)pStatusEffectList.Level2) << 16) + (((uint)pStatusEffectList.Level3) << 24);
+                uint classValues = pStatusEffectList.JobID + (((uint)pStatusEffectList.Level1) << 8) + (((uint)pStatusEffectList.Level2) << 16) + (((uint)pStatusEffectList.Level3) << 24);
                 var formattedLine = _logFormat.FormatStatusListMessage(
                   pStatusEffectList.MessageHeader.ActorID,
                   combatant?.Name,

@@ -68,7 +68,7 @@ namespace FFXIV_ACT_Plugin.Network.PacketHandlers
 
                 var combatant = _combatantManager.GetCombatantById(pStatusEffectList.MessageHeader.ActorID);
                 // One byte each for job and three levels, with the job in the lowest byte.
-                uint classValues = (uint)pStatusEffectList.JobID + (((uint)pStatusEffectList.Level1) << 8) + (((uint)pStatusEffectList.Level2) << 16) + (((uint)pStatusEffectList.Level3) << 24);
+                uint classValues = pStatusEffectList.JobID + (((uint)pStatusEffectList.Level1) << 8) + (((uint)pStatusEffectList.Level2) << 16) + (((uint)pStatusEffectList.Level3) << 24);
                 var formattedLine = _logFormat.FormatStatusListMessage(
                     pStatusEffectList.MessageHeader.ActorID,
                     combatant?.Name,
